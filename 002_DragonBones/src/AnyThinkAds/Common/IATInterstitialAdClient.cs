@@ -1,0 +1,22 @@
+using AnyThinkAds.Api;
+
+namespace AnyThinkAds.Common
+{
+    /// <summary>
+    /// Interstitial ad operations keyed by placement id; extra options travel as a JSON string.
+    /// </summary>
+    public interface IATInterstitialAdClient
+    {
+        void loadInterstitialAd(string placementId, string mapJson);
+
+        void setListener(ATInterstitialAdListener listener);
+
+        bool hasInterstitialAdReady(string placementId);
+
+        string checkAdStatus(string placementId);
+
+        void showInterstitialAd(string placementId, string mapJson);
+
+        void cleanCache(string placementId);
+    }
+}

@@ -1,0 +1,67 @@
+/// <summary>
+/// Analytics event identifiers in snake_case; renaming a member changes its ToString() text.
+/// </summary>
+public enum BIEventName
+{
+    show_ad = 0,
+    start_stage = 1,
+    task_reward_ad = 2,
+    sign_ad = 3,
+    level_target = 4,
+    share = 5,
+    let_girl_work = 6,
+    get_girl_reward = 7,
+    girl_ad = 8,
+    lottery_ad = 9,
+    vitality_ad = 10,
+    open_box_ad = 11,
+    online_reward_ad = 12,
+    redenvelope_appointment = 13,
+    revive_ad = 14,
+    stage_reward_ad = 15,
+    skip_stage_reward = 16,
+    show_interstitial_ad = 17,
+    change_plane_color = 18,
+    get_girl_extraReward = 19,
+    reset_stage_ad = 20,
+    open_redenvelope = 21,
+    click = 22,
+    enter_start_page = 23,
+    exit_start_page = 24,
+    start_stage_1 = 25,
+    finish_stage_1 = 26,
+    reset_stage = 27,
+    first_redenvelope = 28,
+    daily_withdraw_1 = 29,
+    daily_withdraw_2 = 30,
+    daily_withdraw_3 = 31,
+    daily_withdraw_4 = 32,
+    daily_withdraw_5 = 33,
+    appointment_withdraw = 34,
+    start_stage_1_dialog = 35,
+    finish_stage_1_dialog = 36,
+    start_stage_1_enemy = 37,
+    start_stage_1_boss = 38,
+    finish_stage_1_boss = 39,
+    show_stage_1_complete_panel = 40,
+    question_open_panel = 41,
+    question_get_correct_redenvelope = 42,
+    question_keep_continuous_correct = 43,
+    question_click_box = 44,
+    question_get_final_reward_redenvelope = 45,
+    question_click_lamp = 46,
+    show_native_ad = 47,
+
+    /// <summary>
+    /// Farm events start at 10001, apart from the main game's sequential 0 to 47 range. New
+    /// main-game events go after 47 and stay below 10001.
+    /// </summary>
+    farm_gather_crops = 10001,
+    farm_add_diamond = 10002,
+    farm_task_add_diamond = 10003,
+    farm_daily_reward = 10004,
+    farm_lottery = 10005,
+    farm_unlock_farmland = 10006,
+    farm_random_envelope = 10007,
+    farm_watch_video_button = 10008
+}

@@ -1,0 +1,4 @@
+/// <summary>
+/// Parameterless callback type named for stage reset; it returns nothing.
+/// </summary>
+public delegate void ResetStageCallBack();
