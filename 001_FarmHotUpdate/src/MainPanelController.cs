@@ -84,7 +84,7 @@ namespace FarmHotUpdate
             // paramList[0] must be present; its string form is compared against the enum name used
             // when the video was shown.
             string showRewardedVideoType = paramList[0].ToString();
-            if (showRewardedVideoType == ShowRewardedVideoType.WatchVideoUpgradeEmployer.ToString())
+            if (showRewardedVideoType == ShowRewardedVideoType.Main_Panel_WatchVideo.ToString())
             {
                 lastWatchVideoTime = Time.time;
 
@@ -115,13 +115,13 @@ namespace FarmHotUpdate
 
 
 
-            QMsgDispatcher.RegisterLogicMsg(msgReceiver, QMsgType.MAIN_REFRESH_MONEY, OnRefreshMoney);
-            QMsgDispatcher.RegisterLogicMsg(msgReceiver, QMsgType.MAIN_REFRESH_USERINFO, OnRefreshUserInfo);
-            QMsgDispatcher.RegisterLogicMsg(msgReceiver, QMsgType.MAIN_LATER_REFRESH_USERINFO, OnLaterRefreshUserInfo);
-            QMsgDispatcher.RegisterLogicMsg(msgReceiver, QMsgType.MSG_REWRARDEDVIDEO_CLOSED, OnRewardedVideoClosed);
-            QMsgDispatcher.RegisterLogicMsg(msgReceiver, QMsgType.MSG_NEWBIEGUIDE_GOTONEXTSTEP, OnGotoNextGuideStep);
-            QMsgDispatcher.RegisterLogicMsg(msgReceiver, QMsgType.MSG_NEWBIEGUIDE_GETHANDPOSITION, OnNewbieGuideGetHandPosition);
-            QMsgDispatcher.RegisterLogicMsg(msgReceiver, QMsgType.MAIN_REQUEST_TASKDETAIL_SUCCESS, OnRequestTaskDetailSuccess);
+            QMsgDispatcher.RegisterLogicMsg(msgReceiver, QMsgType.RefreshMoney, OnRefreshMoney);
+            QMsgDispatcher.RegisterLogicMsg(msgReceiver, QMsgType.RefreshUserInfo, OnRefreshUserInfo);
+            QMsgDispatcher.RegisterLogicMsg(msgReceiver, QMsgType.LaterRefreshUserInfo, OnLaterRefreshUserInfo);
+            QMsgDispatcher.RegisterLogicMsg(msgReceiver, QMsgType.RewardedVideoClosed, OnRewardedVideoClosed);
+            QMsgDispatcher.RegisterLogicMsg(msgReceiver, QMsgType.Farm_Goto_Next_Guide_Step, OnGotoNextGuideStep);
+            QMsgDispatcher.RegisterLogicMsg(msgReceiver, QMsgType.Farm_Newbie_Guide_Get_Hand_Position, OnNewbieGuideGetHandPosition);
+            QMsgDispatcher.RegisterLogicMsg(msgReceiver, QMsgType.RequestTaskDetailSuccess, OnRequestTaskDetailSuccess);
 
             // Runs after the handlers are registered so the first draw and later refresh messages
             // use the same methods.
@@ -180,7 +180,7 @@ namespace FarmHotUpdate
             if (postion == 6)
             {
                 Vector2 res = RectTransformUtility.WorldToScreenPoint(MainUIManager.Instance.UICamera, buttonGetCash.transform.position);
-                QMsgDispatcher.SendLogicMsg(QMsgSender.Instance, QMsgType.MSG_NEWBIEGUIDE_HANDPOSITION, res, postion);
+                QMsgDispatcher.SendLogicMsg(QMsgSender.Instance, QMsgType.Farm_Newbie_Guide_Show_Hand, res, postion);
             }
         }
 
@@ -310,7 +310,7 @@ namespace FarmHotUpdate
         void OnButtonAddDiamondClick()
         {
             SoundEffectManager.Instance.PlayButtonClickAudio();
-            UIDataManager.Instance.watchVideoGetRewardType = WatchVideoGetRewardType.WatchGetDiamond;
+            UIDataManager.Instance.watchVideoGetRewardType = WatchVideoGetRewardType.GetDiamond;
             GameObject go = XAssetPoolManager.Instance.GetObject("Prefabs/MainUI/WatchVideo/WatchVideoGetRewardPanel.prefab");
             MainUIManager.Instance.AddPopup(go);
         }
@@ -318,7 +318,7 @@ namespace FarmHotUpdate
         {
             SoundEffectManager.Instance.PlayButtonClickAudio();
             // Sets the diamond video reward type even though it opens the player info panel.
-            UIDataManager.Instance.watchVideoGetRewardType = WatchVideoGetRewardType.WatchGetDiamond;
+            UIDataManager.Instance.watchVideoGetRewardType = WatchVideoGetRewardType.GetDiamond;
             GameObject go = XAssetPoolManager.Instance.GetObject("Prefabs/MainUI/PlayerInfo/PlayerInfoPanel.prefab");
             MainUIManager.Instance.AddPopup(go);
         }
@@ -341,10 +341,10 @@ namespace FarmHotUpdate
                 {
                     {"farm_watch_video_button", 1 },
                 };
-            BIManager.Instance.Track(BIEventName.View.ToString(), dict);
+            BIManager.Instance.Track(BIEventName.farm_watch_video_button.ToString(), dict);
             // The type string sent here comes back in OnRewardedVideoClosed to start the 30 second
             // hiding and claim the reward.
-            AnyThinkManager.Instance.ShowRewardedVideo(ShowRewardedVideoType.WatchVideoUpgradeEmployer.ToString(), null);
+            AnyThinkManager.Instance.ShowRewardedVideo(ShowRewardedVideoType.Main_Panel_WatchVideo.ToString(), null);
         }
 
         void OnDisable()
@@ -369,13 +369,13 @@ namespace FarmHotUpdate
 
             Debug.LogError("MainPanelController OnDestory!!");
 
-            QMsgDispatcher.UnRegisterLogicMsg(msgReceiver, QMsgType.MAIN_REFRESH_MONEY, OnRefreshMoney);
-            QMsgDispatcher.UnRegisterLogicMsg(msgReceiver, QMsgType.MAIN_REFRESH_USERINFO, OnRefreshUserInfo);
-            QMsgDispatcher.UnRegisterLogicMsg(msgReceiver, QMsgType.MAIN_LATER_REFRESH_USERINFO, OnLaterRefreshUserInfo);
-            QMsgDispatcher.UnRegisterLogicMsg(msgReceiver, QMsgType.MSG_REWRARDEDVIDEO_CLOSED, OnRewardedVideoClosed);
-            QMsgDispatcher.UnRegisterLogicMsg(msgReceiver, QMsgType.MSG_NEWBIEGUIDE_GOTONEXTSTEP, OnGotoNextGuideStep);
-            QMsgDispatcher.UnRegisterLogicMsg(msgReceiver, QMsgType.MSG_NEWBIEGUIDE_GETHANDPOSITION, OnNewbieGuideGetHandPosition);
-            QMsgDispatcher.UnRegisterLogicMsg(msgReceiver, QMsgType.MAIN_REQUEST_TASKDETAIL_SUCCESS, OnRequestTaskDetailSuccess);
+            QMsgDispatcher.UnRegisterLogicMsg(msgReceiver, QMsgType.RefreshMoney, OnRefreshMoney);
+            QMsgDispatcher.UnRegisterLogicMsg(msgReceiver, QMsgType.RefreshUserInfo, OnRefreshUserInfo);
+            QMsgDispatcher.UnRegisterLogicMsg(msgReceiver, QMsgType.LaterRefreshUserInfo, OnLaterRefreshUserInfo);
+            QMsgDispatcher.UnRegisterLogicMsg(msgReceiver, QMsgType.RewardedVideoClosed, OnRewardedVideoClosed);
+            QMsgDispatcher.UnRegisterLogicMsg(msgReceiver, QMsgType.Farm_Goto_Next_Guide_Step, OnGotoNextGuideStep);
+            QMsgDispatcher.UnRegisterLogicMsg(msgReceiver, QMsgType.Farm_Newbie_Guide_Get_Hand_Position, OnNewbieGuideGetHandPosition);
+            QMsgDispatcher.UnRegisterLogicMsg(msgReceiver, QMsgType.RequestTaskDetailSuccess, OnRequestTaskDetailSuccess);
         }
 
         void OnGotoNextGuideStep(params object[] paramList)

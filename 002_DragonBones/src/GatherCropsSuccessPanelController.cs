@@ -53,7 +53,7 @@ public class GatherCropsSuccessPanelController : MonoBehaviour
         this.imageRedEnvelope.gameObject.SetActive(false);
         this.imageDiamond.gameObject.SetActive(false);
         this.imageStar.gameObject.SetActive(false);
-        if (UIDataManager.Instance.gatherCropsRewardType == GatherCropsRewardType.Red_Envelope)
+        if (UIDataManager.Instance.gatherCropsRewardType == GatherCropsRewardType.RedEnvelope)
         {
             this.imageRedEnvelope.gameObject.SetActive(true);
         }
@@ -135,7 +135,7 @@ public class GatherCropsSuccessPanelController : MonoBehaviour
     /// </summary>
     void OnDisable()
     {
-        if (UIDataManager.Instance.gatherCropsRewardType == GatherCropsRewardType.Red_Envelope)
+        if (UIDataManager.Instance.gatherCropsRewardType == GatherCropsRewardType.RedEnvelope)
         {
             FlyIconManager.Instance.FlyRedEnvelopeIcon(MainUIManager.Instance.redEnvelopeScreenPosition, UIDataManager.Instance.gatherCropsRewardCount);
             if (UIDataManager.Instance.gatherCropsRewardWithExpFlag)

@@ -1192,7 +1192,7 @@ public class HttpManager : MonoBehaviour,IMsgSender
     }
 
     //任务列表
-    public void RequestTaskList(int pageNo, int pageSize, List<int> typeids, bool b, UnityAction<string> callback = null)
+    public void RequestTaskList(int pageNo, int pageSize, List<int> typeids, bool b = true, UnityAction<string> callback = null)
     {
         JsonData data = new JsonData();
         data["pageNo"] = pageNo;
@@ -1259,7 +1259,7 @@ public class HttpManager : MonoBehaviour,IMsgSender
     }
 
     //任务完成详情
-    public void RequestTaskDetail(int pageNo, int pageSize, List<int> typeids, bool b, UnityAction<string> callback = null)
+    public void RequestTaskDetail(int pageNo, int pageSize, List<int> typeids, bool b = true, UnityAction<string> callback = null)
     {
         JsonData data = new JsonData();
         data["pageNo"] = pageNo;
