@@ -159,6 +159,11 @@ public class MainUIManager : MonoBehaviour,IMsgReceiver
 
     public void CloseAllPopupPanel()
     {
+        // Backwards, since a popup returned to the pool leaves the container.
+        for (int i = popupPanelContainer.childCount - 1; i >= 0; i--)
+        {
+            XAssetPoolManager.Instance.ReturnObject(popupPanelContainer.GetChild(i).gameObject);
+        }
     }
 
     public void ShowPopupPanel(string popupPanelName)

@@ -241,6 +241,8 @@ namespace UnityEngine.Networking
         public static string EscapeURL(string s) { return Uri.EscapeDataString(s); }
         public static string UnEscapeURL(string s) { return Uri.UnescapeDataString(s.Replace('+', ' ')); }
 
+        static readonly Dictionary<string, Task> lanes = new Dictionary<string, Task>();
+
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
             if (sent) throw new InvalidOperationException("UnityWebRequest has already been sent");
@@ -260,11 +262,19 @@ namespace UnityEngine.Networking
             int seconds = timeout;
             cancel = new CancellationTokenSource();
             CancellationToken token = cancel.Token;
-            Task.Run(async () =>
+            // requests to one host go one at a time in the order sent, as over one connection
+            string lane = Uri.TryCreate(target, UriKind.Absolute, out Uri laneUri) ? laneUri.Authority : "";
+            lock (lanes)
             {
-                Outcome o = await Perform(target, verb, headers, body, cert, seconds, token);
-                completions.Enqueue(new KeyValuePair<int, Action>(gen, () => Finish(o)));
-            });
+                Task previous;
+                lanes.TryGetValue(lane, out previous);
+                lanes[lane] = Task.Run(async () =>
+                {
+                    if (previous != null) await previous;
+                    Outcome o = await Perform(target, verb, headers, body, cert, seconds, token);
+                    completions.Enqueue(new KeyValuePair<int, Action>(gen, () => Finish(o)));
+                });
+            }
             return operation;
         }
 

@@ -30,13 +30,15 @@ public static class GameRun
     }
 
     /// <summary>
-    /// An empty scene, no saved values and none of the game's singletons, as on a new device.
+    /// An empty scene and none of the game's singletons, as a new process; with no saved values
+    /// either, as on a new device.
     /// </summary>
-    public static void Clear()
+    public static void Clear(bool keepPrefs = false)
     {
         GameServer.Server s = Server;
         Engine.Reset();
-        PlayerPrefs.DeleteAll();
+        if (!keepPrefs)
+            PlayerPrefs.DeleteAll();
         foreach (Type type in typeof(HttpManager).Assembly.GetTypes())
         {
             foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
@@ -53,15 +55,7 @@ public static class GameRun
     /// </summary>
     public static void Start(bool keepDevice = false)
     {
-        string prefs = keepDevice ? null : "";
-        if (keepDevice)
-        {
-            Engine.Reset();
-        }
-        else
-        {
-            Clear();
-        }
+        Clear(keepDevice);
         new GameObject("GameStart").AddComponent<GameStart>();
         Engine.Settle();
     }

@@ -1,0 +1,87 @@
+using System.Collections.Generic;
+using LitJson;
+using UnityEngine;
+using Xunit;
+
+public class LoginTests
+{
+    [Fact]
+    public void NewDeviceRegistersAndLogsInThenIsFoundOnTheNextStart()
+    {
+        GameRun.Start();
+        GameServer.User user = GameRun.User;
+
+        Assert.True(PlayerInfo.Instance.isRegister);
+        Assert.Equal(user.fullName, PlayerInfo.Instance.fullName);
+        Assert.NotEqual("", PlayerInfo.Instance.tokenId);
+        Assert.Equal(user.vitality, PlayerInfo.Instance.vitality);
+        Assert.Equal("5", PlayerInfo.Instance.gameCfg["interval"].ToString());
+        Assert.Equal(user.PropCount(200), PlayerInfo.Instance.GetPropCount(200));
+        Assert.True(DataManager.Instance.taskInfoDic.ContainsKey(12015));
+        Assert.Equal(user.profitLogId, DataManager.Instance.currentRedEnvelopeInfo.redEnvelopeInfoID);
+        Assert.NotEmpty(DataManager.Instance.currentRedEnvelopeInfo.rewardList);
+        Assert.NotEmpty(DataManager.Instance.lotteryRewardInfoDic);
+
+        string device = PlayerInfo.Instance.divceID;
+        GameRun.Start(keepDevice: true);
+        Assert.False(PlayerInfo.Instance.isRegister);
+        Assert.Equal(device, PlayerInfo.Instance.divceID);
+        Assert.Same(user, GameRun.User);
+    }
+
+    [Fact]
+    public void FailedRequestReachesItsFailHandler()
+    {
+        GameRun.Start();
+        int failedCode = 0;
+        HttpDriver.Instance.JsonDataRequest(HttpRequestType.Post, GameRun.Server.Url + "/no/such/path/", s => { },
+            (code, error, url, data) => failedCode = code, new JsonData(), false);
+        Engine.Settle();
+        Assert.Equal(404, failedCode);
+    }
+
+    [Fact]
+    public void TimeOutShowsTheAlertAndItsOkResends()
+    {
+        GameRun.Start();
+        System.Net.Sockets.TcpListener silent = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+        silent.Start();
+        int accepted = 0;
+        System.Threading.Tasks.Task.Run(async () =>
+        {
+            try { while (true) { await silent.AcceptTcpClientAsync(); accepted++; } }
+            catch (System.Exception) { }
+        });
+        try
+        {
+            HttpDriver.Instance.timeout = 1;
+            string url = "http://127.0.0.1:" + ((System.Net.IPEndPoint)silent.LocalEndpoint).Port + "/user/ping/";
+            HttpDriver.Instance.JsonDataRequest(HttpRequestType.Post, url, s => { }, (c, e, u, d) => { }, new JsonData(), false);
+            Engine.Settle();
+            GameObject alert = Engine.Find("AlertPanel");
+            Assert.NotNull(alert);
+            Assert.Contains("网络连接超时", Engine.Tree("AlertPanel"));
+
+            Engine.Click("AlertPanel/Content/ButtonOK");
+            Engine.Settle();
+            Assert.Equal(2, accepted);
+        }
+        finally
+        {
+            silent.Stop();
+        }
+    }
+
+    [Fact]
+    public void BypassCertificateRefusesEmptyAndUnparsableCertificates()
+    {
+        CertificateProbe check = new CertificateProbe();
+        Assert.False(check.Check(new byte[0]));
+        Assert.False(check.Check(new byte[] { 1, 2, 3 }));
+    }
+
+    class CertificateProbe : BypassCertificate
+    {
+        public bool Check(byte[] data) { return ValidateCertificate(data); }
+    }
+}
