@@ -537,6 +537,8 @@ public class FarmLandController : MonoBehaviour, IPointerClickHandler, IPointerD
         QMsgDispatcher.UnRegisterLogicMsg(msgReceiver, QMsgType.Farm_Reset_FarmLand_Crops_Animation, OnResetFarmLandCropsAnimation);
         QMsgDispatcher.UnRegisterLogicMsg(msgReceiver, QMsgType.Farm_FarmLand_Show_Hand, OnFarmLandShowHand);
         QMsgDispatcher.UnRegisterLogicMsg(msgReceiver, QMsgType.Farm_FarmLand_Hide_Hand, OnFarmLandHideHand);
+        QMsgDispatcher.UnRegisterLogicMsg(msgReceiver, QMsgType.Farm_FarmLand_Show_Water_Animation, OnFarmLandShowWaterAnimation);
+        QMsgDispatcher.UnRegisterLogicMsg(msgReceiver, QMsgType.Farm_FarmLand_Hide_Water_Animation, OnFarmLandHideWaterAnimation);
  
     }
 }
