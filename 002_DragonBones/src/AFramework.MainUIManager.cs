@@ -203,6 +203,10 @@ public class MainUIManager : MonoBehaviour,IMsgReceiver
     }
     public void ShowAwardPanel(float num)
     {
+        RewardInfo rewardInfo = new RewardInfo();
+        rewardInfo.rewardID = PlayerAttribute.Gold;
+        rewardInfo.rewardNum = num;
+        ShowGatherCropsSuccessPanel(rewardInfo);
     }
 
     public void ShowGatherCropsSuccessPanel(RewardInfo rewardInfo)

@@ -561,6 +561,7 @@ public class HttpManager : MonoBehaviour,IMsgSender
             }
             DataManager.Instance.lotteryRewardInfoDic[lotteryRewardInfo.prizeID] = lotteryRewardInfo;
         }
+        this.SendLogicMsg(QMsgType.prizeInfo, json);
     }
 
     private void RequestLotteryRewardInfoFailed(int code, string error, string url, JsonData data)
@@ -583,6 +584,7 @@ public class HttpManager : MonoBehaviour,IMsgSender
     {
         Debug.Log("RequestLotteryResultSuccess:" + jsonStr);
         JsonData json = JsonMapper.ToObject(jsonStr);
+        this.SendLogicMsg(QMsgType.prizewinning, json);
         JsonData datas = json["data"];
         int code = (int)json["code"];
         string msg = json["msg"].ToString();
