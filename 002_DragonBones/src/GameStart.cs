@@ -37,6 +37,20 @@ public class GameStart : MonoBehaviour, IMsgReceiver
         gameObject.AddComponent<UIDataManager>();
         CreateFromPrefab("Prefabs/Root/Map.prefab");
         CreateFromPrefab("Prefabs/Root/UIRoot.prefab");
+        XAssetPoolManager.Instance.GetObject("Prefabs/MainUI/NewbieGuide/NewbieGuidePanel.prefab").transform.SetParent(MainUIManager.Instance.alertContainer, false);
+        StartCoroutine(ShowServicePanel());
+    }
+
+    System.Collections.IEnumerator ShowServicePanel()
+    {
+        // MainUIManager's Start closes every popup, so the service panel waits a frame.
+        yield return null;
+        if (DataManager.Instance.lookedServiceAndPolicyFlag == 0)
+        {
+            MainUIManager.Instance.AddPopup(XAssetPoolManager.Instance.GetObject("Prefabs/MainUI/ServicePanel/ServicePanel.prefab"));
+            DataManager.Instance.lookedServiceAndPolicyFlag = 1;
+            DataManager.Instance.SaveLookedServiceAndPolicyFlag();
+        }
     }
 
     GameObject CreateFromPrefab(string path)

@@ -139,7 +139,7 @@ namespace UnityEngine
         {
             System.Diagnostics.Stopwatch watch = System.Diagnostics.Stopwatch.StartNew();
             int quiet = 0;
-            while (quiet < 3)
+            while (quiet < 10)
             {
                 if (watch.Elapsed.TotalSeconds > maxRealSeconds) break;
                 bool busy = Networking.UnityWebRequest.Pending > 0;

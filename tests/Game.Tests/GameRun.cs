@@ -51,11 +51,14 @@ public static class GameRun
 
     /// <summary>
     /// The game's start on a new device (or, with keepDevice, a second start of the last one),
-    /// run until the login's requests are answered and the main screen is up.
+    /// run until the login's requests are answered and the main screen is up. Unless guide is
+    /// true, the newbie guide is marked done first, as after a player's first start.
     /// </summary>
-    public static void Start(bool keepDevice = false)
+    public static void Start(bool keepDevice = false, bool guide = false)
     {
         Clear(keepDevice);
+        if (!guide)
+            PlayerPrefs.SetInt("newbieGuideFlag", 1);
         new GameObject("GameStart").AddComponent<GameStart>();
         Engine.Settle();
     }
