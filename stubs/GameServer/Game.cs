@@ -818,7 +818,8 @@ namespace GameServer
             return Ok(Arr(TasksOf(r).Select(d => TaskRecordJson(r.User, d))));
         }
 
-        // A task moves on by num (the balance tasks, key "income", take the balance itself) and finishes at its need.
+        // A task moves on by num (the balance tasks, key "income", take the balance itself) and finishes at its need
+        // (a balance task only while the balance reaches it).
         void Advance(User u, TaskDef d, int num)
         {
             UserTask t = u.tasks[d.id];
@@ -828,6 +829,10 @@ namespace GameServer
             }
             int value = d.key == "income" ? (int)Math.Floor(u.income) : t.finishNum + num;
             t.finishNum = Math.Max(0, Math.Min(d.need, value));
+            if (d.key == "income" && t.finishNum < d.need)
+            {
+                t.finish = false;
+            }
             if (t.finishNum >= d.need && !t.finish)
             {
                 t.finish = true;
@@ -979,7 +984,7 @@ namespace GameServer
             return Ok(Arr(r.User.signs.OrderByDescending(s => s.id).Skip((page - 1) * size).Take(size).Select(SignJson)));
         }
 
-        // One sign-in a day; "day" counts the days in a row.
+        // One sign-in a day; "day" counts the days in a row; it moves the "sign" tasks (the newbie gift).
         JsonData SignGain(Req r)
         {
             DateTime today = Clock().Date;
@@ -991,6 +996,7 @@ namespace GameServer
             int day = last != null && last.time.Date == today.AddDays(-1) ? last.level + 1 : 1;
             Record s = new Record { id = nextRecordId++, time = Clock(), level = day };
             r.User.signs.Add(s);
+            Progress(r.User, "sign", 1);
             return Ok(SignJson(s));
         }
     }
