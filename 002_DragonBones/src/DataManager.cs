@@ -135,6 +135,7 @@ public class DataManager
     void LoadPlayerPrefData ()
     {
         LoadLastResetProfitTaskTime();
+        LoadLastFightTime();
         LoadLookedServiceAndPolicyFlag();
     }
     void LoadJsonData ()

@@ -70,6 +70,7 @@ public class MainPanelController : BasePanelController,QFramework.IMsgReceiver
         // and are removed only in OnDestroy.
         QFramework.QMsgDispatcher.RegisterLogicMsg(this,QMsgType.sign_list, setSing);
         QFramework.QMsgDispatcher.RegisterLogicMsg(this,QMsgType.RefreshVitality, Refresh);
+        QFramework.QMsgDispatcher.RegisterLogicMsg(this,QMsgType.MainPanel_UpdateGold, updateGold);
     }
 
     public void SetSelectedStageIndex(int bigStageIndex, int littleStageIndex)
@@ -211,7 +212,7 @@ public class MainPanelController : BasePanelController,QFramework.IMsgReceiver
         }
     }
     
-    public void updateGold()
+    public void updateGold(params object[] paramList)
     {
         (topPanel.GetChildByName("Diamond").GetChildByName("TextDiamond").GetComponent<TextMeshProUGUI>()).text = StaticFunction.Instance.FormatFloatDot2(PlayerInfo.Instance.gold) + "元";
         (newGuide.GetChildByName("Diamond").GetChildByName("TextDiamond").GetComponent<TextMeshProUGUI>()).text = StaticFunction.Instance.FormatFloatDot2(PlayerInfo.Instance.gold) + "元";
@@ -578,8 +579,13 @@ public class MainPanelController : BasePanelController,QFramework.IMsgReceiver
         HttpManager.Instance.RequestAddVitality(-1);
     }
 
-    private void ShowResetStagePanel(System.Action callBack = null)
+    private void ShowResetStagePanel(ResetStageCallBack callBack = null)
     {
+        AlertManager.Instance.ShowAlert("是否重置关卡，从第一关开始闯关？", AlertType.OkCancel, () =>
+        {
+            HttpManager.Instance.RequestBattleReset(1);
+            callBack();
+        });
     }
 
     void OnRewardedVideoClosed(params object[] paramList)
@@ -1030,6 +1036,7 @@ public class MainPanelController : BasePanelController,QFramework.IMsgReceiver
 
         QFramework.QMsgDispatcher.UnRegisterLogicMsg(this, QMsgType.sign_list, setSing);
         QFramework.QMsgDispatcher.UnRegisterLogicMsg(this, QMsgType.RefreshVitality, Refresh);
+        QFramework.QMsgDispatcher.UnRegisterLogicMsg(this, QMsgType.MainPanel_UpdateGold, updateGold);
     }
 
     #endregion
