@@ -30,9 +30,14 @@ public class PoolManager : MonoBehaviour
     // children in a loop over childCount sees the count stay put.
     List<GameObject> parkList = new List<GameObject>();
 
-    void Awake()
+    protected virtual void Awake()
     {
         instance = this;
+    }
+
+    protected virtual GameObject LoadPrefab(string path)
+    {
+        return Resources.Load(path, typeof(GameObject)) as GameObject;
     }
 
     void Update()
@@ -62,7 +67,7 @@ public class PoolManager : MonoBehaviour
         }
         if (obj == null)
         {
-            GameObject prefab = Resources.Load(path, typeof(GameObject)) as GameObject;
+            GameObject prefab = LoadPrefab(path);
             obj = Instantiate(prefab);
             obj.name = prefab.name;
             pathDic[obj] = path;
