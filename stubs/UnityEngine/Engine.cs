@@ -24,11 +24,7 @@ namespace UnityEngine
         static readonly ConcurrentDictionary<string, MethodInfo> methodCache = new ConcurrentDictionary<string, MethodInfo>();
         static bool inStep;
         static string pendingScene;
-        static int pendingSceneIndex;
-        static List<AsyncOperation> pendingSceneOps = new List<AsyncOperation>();
         internal static string activeSceneName = "";
-        internal static int activeSceneIndex;
-        internal static double sceneLoadTime;
 
         sealed class InvokeEntry
         {
@@ -58,7 +54,6 @@ namespace UnityEngine
                 }
                 return null;
             }
-            set { assetsRoot = value; }
         }
 
         // once per frame after Update, Invoke, coroutines and web requests; tweens and timers hook here
@@ -66,19 +61,6 @@ namespace UnityEngine
 
         // raised by Reset(); plugins clear their static state here
         public static event Action OnReset;
-
-        public static IList<GameObject> Roots
-        {
-            get
-            {
-                List<GameObject> list = new List<GameObject>();
-                foreach (GameObject go in roots)
-                {
-                    if (!go.isDestroyed) list.Add(go);
-                }
-                return list.AsReadOnly();
-            }
-        }
 
         // one frame: time, Start, Update, due Invokes, coroutines, LateUpdate, finished web requests, OnFrame, end-of-frame Destroy
         public static void Step(float deltaTime = 0.02f)
@@ -165,18 +147,13 @@ namespace UnityEngine
             coroutines.Clear();
             pendingDestroy.Clear();
             pendingScene = null;
-            pendingSceneOps.Clear();
             Networking.UnityWebRequest.ResetAll();
             PrefabLoader.ClearCache();
             Time.now = 0;
             Time.deltaTime = 0;
             Time.frameCount = 0;
-            sceneLoadTime = 0;
             activeSceneName = "";
-            activeSceneIndex = 0;
             Input.mousePosition = Vector3.zero;
-            Input.mouseDown = false;
-            EventSystem.current = null;
             Action reset = OnReset;
             if (reset != null)
             {
@@ -227,7 +204,7 @@ namespace UnityEngine
             Click(go);
         }
 
-        // like a touch: pointer down, up and click handlers (bubbling up to the nearest object that has them),
+        // like a touch: pointer down and click handlers (bubbling up to the nearest object that has them),
         // then Button.onClick when the button is interactable
         public static void Click(GameObject go)
         {
@@ -235,85 +212,52 @@ namespace UnityEngine
             if (!go.activeInHierarchy) throw new InvalidOperationException("Engine.Click: '" + PathOf(go) + "' is not active");
             Vector3 world = go.transform.position;
             Vector2 pos = world;
-            PointerEventData ev = NewPointer(go, pos);
+            PointerEventData ev = NewPointer(go);
             Input.mousePosition = pos;
-            Input.mouseDown = true;
             GameObject down = HandlerTarget<IPointerDownHandler>(go, false);
             GameObject clickTarget = HandlerTarget<IPointerClickHandler>(go, true);
-            ev.pointerPress = down ?? clickTarget;
-            ev.rawPointerPress = go;
             if (down != null) Execute<IPointerDownHandler>(down, h => h.OnPointerDown(ev));
-            GameObject up = HandlerTarget<IPointerUpHandler>(go, false);
-            if (up != null) Execute<IPointerUpHandler>(up, h => h.OnPointerUp(ev));
-            Input.mouseDown = false;
             if (clickTarget != null && clickTarget.activeInHierarchy)
             {
                 Execute<IPointerClickHandler>(clickTarget, h => h.OnPointerClick(ev));
                 Button button = clickTarget.GetComponent<Button>();
-                if (button != null && button.isActiveAndEnabled && button.IsInteractable())
+                if (button != null && button.IsInteractable())
                     Safe(() => button.onClick.Invoke());
             }
         }
 
-        // pointer enter and down, begin drag, five drag moves with a frame after each, end drag, pointer up and exit
+        // pointer enter and down, begin drag, five drag moves with a frame after each, end drag, pointer exit
         public static void Drag(GameObject go, Vector2 from, Vector2 to)
         {
             if (!Object.IsAlive(go)) throw new InvalidOperationException("Engine.Drag: the object is null or destroyed");
             if (!go.activeInHierarchy) throw new InvalidOperationException("Engine.Drag: '" + PathOf(go) + "' is not active");
-            PointerEventData ev = NewPointer(go, from);
+            PointerEventData ev = NewPointer(go);
             Input.mousePosition = from;
-            Input.mouseDown = true;
             GameObject enter = HandlerTarget<IPointerEnterHandler>(go, false);
-            ev.pointerEnter = go;
             if (enter != null) Execute<IPointerEnterHandler>(enter, h => h.OnPointerEnter(ev));
             GameObject down = HandlerTarget<IPointerDownHandler>(go, false);
-            ev.pointerPress = down;
             if (down != null) Execute<IPointerDownHandler>(down, h => h.OnPointerDown(ev));
             GameObject drag = HandlerTarget<IDragHandler>(go, false) ?? HandlerTarget<IBeginDragHandler>(go, false);
-            ev.pointerDrag = drag;
-            ev.eligibleForClick = false;
-            if (drag != null)
-            {
-                Execute<IInitializePotentialDragHandler>(drag, h => h.OnInitializePotentialDrag(ev));
-                Execute<IBeginDragHandler>(drag, h => h.OnBeginDrag(ev));
-            }
-            ev.dragging = true;
+            if (drag != null) Execute<IBeginDragHandler>(drag, h => h.OnBeginDrag(ev));
             const int moves = 5;
             for (int i = 1; i <= moves; i++)
             {
                 Vector2 p = Vector2.Lerp(from, to, i / (float)moves);
-                ev.delta = p - ev.position;
-                ev.position = p;
-                ev.pointerCurrentRaycast = new RaycastResult { gameObject = go, screenPosition = p, worldPosition = p };
                 Input.mousePosition = p;
                 if (drag != null) Execute<IDragHandler>(drag, h => h.OnDrag(ev));
                 Step();
             }
-            ev.dragging = false;
             if (drag != null) Execute<IEndDragHandler>(drag, h => h.OnEndDrag(ev));
-            GameObject up = HandlerTarget<IPointerUpHandler>(go, false) ?? down;
-            if (up != null) Execute<IPointerUpHandler>(up, h => h.OnPointerUp(ev));
-            Input.mouseDown = false;
             GameObject exit = HandlerTarget<IPointerExitHandler>(go, false);
             if (exit != null) Execute<IPointerExitHandler>(exit, h => h.OnPointerExit(ev));
         }
 
-        static PointerEventData NewPointer(GameObject go, Vector2 pos)
+        static PointerEventData NewPointer(GameObject go)
         {
-            RaycastResult hit = new RaycastResult { gameObject = go, screenPosition = pos, worldPosition = go.transform.position };
-            return new PointerEventData(EventSystem.current)
-            {
-                position = pos,
-                pressPosition = pos,
-                pointerCurrentRaycast = hit,
-                pointerPressRaycast = hit,
-                clickCount = 1,
-                clickTime = Time.time,
-                button = PointerEventData.InputButton.Left
-            };
+            return new PointerEventData { pointerCurrentRaycast = new RaycastResult { gameObject = go } };
         }
 
-        // the object itself or its nearest ancestor with an enabled handler of T (a Button counts as a click handler)
+        // the object itself or its nearest ancestor with a handler of T (a Button counts as a click handler)
         static GameObject HandlerTarget<T>(GameObject go, bool buttonCounts)
         {
             for (Transform t = go.transform; t != null; t = t.parentField)
@@ -327,12 +271,7 @@ namespace UnityEngine
             return null;
         }
 
-        static bool IsLiveHandler(Component c)
-        {
-            if (c.isDestroyed) return false;
-            Behaviour b = c as Behaviour;
-            return b == null || b.enabled;
-        }
+        static bool IsLiveHandler(Component c) { return !c.isDestroyed; }
 
         static void Execute<T>(GameObject target, Action<T> call) where T : class
         {
@@ -367,11 +306,6 @@ namespace UnityEngine
             string text = null;
             TMPro.TMP_Text tmp = go.GetComponent<TMPro.TMP_Text>();
             if (tmp != null) text = tmp.text;
-            else
-            {
-                Text t = go.GetComponent<Text>();
-                if (t != null) text = t.text;
-            }
             if (text != null) sb.Append(" \"").Append(text.Replace("\r", "").Replace("\n", "\\n")).Append('"');
             sb.Append(Environment.NewLine);
             foreach (Transform child in go.transform.children.ToArray()) TreeNode(child.gameObject, depth + 1, sb);
@@ -405,8 +339,6 @@ namespace UnityEngine
 
         internal static void RemoveRoot(GameObject go) { roots.RemoveAll(x => ReferenceEquals(x, go)); }
 
-        internal static int RootIndex(GameObject go) { return roots.IndexOf(go); }
-
         internal static string PathOf(GameObject go)
         {
             string p = go.name;
@@ -414,12 +346,7 @@ namespace UnityEngine
             return p;
         }
 
-        internal static void RequestSceneLoad(string name, int index, AsyncOperation op)
-        {
-            pendingScene = name;
-            pendingSceneIndex = index;
-            if (op != null) pendingSceneOps.Add(op);
-        }
+        internal static void RequestSceneLoad(string name) { pendingScene = name; }
 
         static void RunSceneLoad()
         {
@@ -431,11 +358,6 @@ namespace UnityEngine
                 if (!root.dontDestroyOnLoad) DestroyNow(root);
             }
             activeSceneName = name;
-            activeSceneIndex = pendingSceneIndex;
-            sceneLoadTime = Time.now;
-            List<AsyncOperation> ops = pendingSceneOps;
-            pendingSceneOps = new List<AsyncOperation>();
-            foreach (AsyncOperation op in ops) op.Complete();
             Safe(() => SceneManagement.SceneManager.RaiseLoaded(SceneManagement.SceneManager.GetActiveScene()));
         }
 
@@ -511,7 +433,7 @@ namespace UnityEngine
                 Send(mb, "Awake");
                 if (mb.isDestroyed) return;
             }
-            bool on = mb.awoken && mb.enabled && go.activeInHierarchy;
+            bool on = mb.awoken && go.activeInHierarchy;
             if (on && !mb.lifeOn)
             {
                 mb.lifeOn = true;
@@ -564,14 +486,6 @@ namespace UnityEngine
             return true;
         }
 
-        internal static void SendMessage(MonoBehaviour mb, string name, object value)
-        {
-            MethodInfo m = FindMethod(mb.GetType(), name, 1);
-            if (m != null) { Safe(() => m.Invoke(mb, new[] { value })); return; }
-            m = FindMethod(mb.GetType(), name, 0);
-            if (m != null) Safe(() => m.Invoke(mb, null));
-        }
-
         // runs a callback the way the engine does: an exception is logged, not thrown
         internal static bool Safe(Action a)
         {
@@ -598,16 +512,6 @@ namespace UnityEngine
                 return;
             }
             invokes.Add(new InvokeEntry { target = mb, method = method, due = Time.now + Math.Max(0, time), repeat = repeat });
-        }
-
-        internal static void CancelInvoke(MonoBehaviour mb, string method)
-        {
-            invokes.RemoveAll(e => ReferenceEquals(e.target, mb) && (method == null || e.method == method));
-        }
-
-        internal static bool IsInvoking(MonoBehaviour mb, string method)
-        {
-            return invokes.Exists(e => ReferenceEquals(e.target, mb) && (method == null || e.method == method));
         }
 
         static void RunInvokes()
@@ -649,23 +553,10 @@ namespace UnityEngine
             return co;
         }
 
-        internal static void StopCoroutine(MonoBehaviour mb, Coroutine co, IEnumerator routine)
-        {
-            foreach (Coroutine c in coroutines)
-            {
-                if (!ReferenceEquals(c.owner, mb)) continue;
-                if (co != null && !ReferenceEquals(c, co)) continue;
-                if (routine != null && !ReferenceEquals(c.routine, routine)) continue;
-                c.done = true;
-            }
-        }
-
         // runs the routine until it yields something to wait for
         static void AdvanceCoroutine(Coroutine co)
         {
             co.waitOn = null;
-            co.resumeTime = double.MinValue;
-            co.resumeRealTime = double.MinValue;
             while (!co.done)
             {
                 if (co.stack.Count == 0)
@@ -694,10 +585,6 @@ namespace UnityEngine
                     continue;
                 }
                 co.resumeFrame = Time.frameCount + 1;
-                WaitForSeconds wfs = y as WaitForSeconds;
-                if (wfs != null) co.resumeTime = Time.now + wfs.seconds;
-                WaitForSecondsRealtime wfr = y as WaitForSecondsRealtime;
-                if (wfr != null) co.resumeRealTime = Time.realNow + wfr.seconds;
                 if (y is AsyncOperation || y is Coroutine) co.waitOn = y;
                 return;
             }
@@ -705,7 +592,7 @@ namespace UnityEngine
 
         static bool Ready(Coroutine co)
         {
-            if (Time.frameCount < co.resumeFrame || Time.now < co.resumeTime - Epsilon || Time.realNow < co.resumeRealTime) return false;
+            if (Time.frameCount < co.resumeFrame) return false;
             AsyncOperation op = co.waitOn as AsyncOperation;
             if (op != null && !op.isDone) return false;
             Coroutine other = co.waitOn as Coroutine;

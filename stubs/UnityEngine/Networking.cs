@@ -8,24 +8,6 @@ using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 
-namespace UnityEngine
-{
-    public class WWWForm
-    {
-        readonly List<KeyValuePair<string, string>> fields = new List<KeyValuePair<string, string>>();
-
-        public void AddField(string fieldName, string value) { fields.Add(new KeyValuePair<string, string>(fieldName, value ?? "")); }
-        public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString()); }
-
-        public Dictionary<string, string> headers
-        {
-            get { return new Dictionary<string, string> { { "Content-Type", "application/x-www-form-urlencoded" } }; }
-        }
-
-        public byte[] data { get { return Encoding.UTF8.GetBytes(Networking.UnityWebRequest.Encode(fields)); } }
-    }
-}
-
 namespace UnityEngine.Networking
 {
     public class UploadHandler : IDisposable
@@ -34,7 +16,6 @@ namespace UnityEngine.Networking
 
         public byte[] data { get { return payload; } }
         public string contentType { get; set; }
-        public float progress { get { return 0; } }
         public void Dispose() { }
     }
 
@@ -51,14 +32,11 @@ namespace UnityEngine.Networking
     {
         byte[] received;
 
-        public bool isDone { get; private set; }
-        public byte[] data { get { return received; } }
         public string text { get { return received == null ? "" : new UTF8Encoding(false).GetString(received); } }
 
         internal void Receive(byte[] bytes)
         {
             received = bytes;
-            isDone = true;
             OnReceived(bytes);
         }
 
@@ -68,13 +46,11 @@ namespace UnityEngine.Networking
 
     public sealed class DownloadHandlerBuffer : DownloadHandler
     {
-        public static string GetContent(UnityWebRequest www) { return www.downloadHandler.text; }
     }
 
     // the texture is a blank placeholder sized from the PNG header when there is one
     public sealed class DownloadHandlerTexture : DownloadHandler
     {
-        public DownloadHandlerTexture() { }
         public DownloadHandlerTexture(bool readable) { }
 
         public Texture2D texture { get; private set; }
@@ -84,48 +60,36 @@ namespace UnityEngine.Networking
             texture = new Texture2D(2, 2);
             texture.LoadImage(bytes);
         }
-
-        public static Texture2D GetContent(UnityWebRequest www) { return ((DownloadHandlerTexture)www.downloadHandler).texture; }
     }
 
-    public class CertificateHandler : IDisposable
+    public class CertificateHandler
     {
         // called (on a worker thread) for every https request with the server's certificate; false refuses it
         protected internal virtual bool ValidateCertificate(byte[] certificateData) { return false; }
-
-        public void Dispose() { }
     }
 
     public class UnityWebRequestAsyncOperation : AsyncOperation
     {
-        public UnityWebRequest webRequest { get; internal set; }
     }
 
     // real HTTP on a worker thread; results reach the request (and its operation) only inside Engine.Step
     public class UnityWebRequest : IDisposable
     {
         public const string kHttpVerbGET = "GET";
-        public const string kHttpVerbHEAD = "HEAD";
         public const string kHttpVerbPOST = "POST";
-        public const string kHttpVerbPUT = "PUT";
-        public const string kHttpVerbCREATE = "CREATE";
-        public const string kHttpVerbDELETE = "DELETE";
 
-        public enum Result { InProgress, Success, ConnectionError, ProtocolError, DataProcessingError }
+        public enum Result { InProgress, Success, ConnectionError, ProtocolError}
 
         static readonly ConcurrentQueue<KeyValuePair<int, Action>> completions = new ConcurrentQueue<KeyValuePair<int, Action>>();
         static int generation;
         static int pending;
 
         readonly Dictionary<string, string> requestHeaders = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
-        Dictionary<string, string> responseHeaders = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
         UnityWebRequestAsyncOperation operation;
-        CancellationTokenSource cancel;
         bool sent;
 
         public UnityWebRequest() { method = kHttpVerbGET; }
         public UnityWebRequest(string url) : this() { this.url = url; }
-        public UnityWebRequest(Uri uri) : this(uri.ToString()) { }
         public UnityWebRequest(string url, string method) { this.url = url; this.method = method; }
 
         public UnityWebRequest(string url, string method, DownloadHandler downloadHandler, UploadHandler uploadHandler) : this(url, method)
@@ -135,30 +99,17 @@ namespace UnityEngine.Networking
         }
 
         public string url { get; set; }
-        public Uri uri { get { return new Uri(url); } set { url = value.ToString(); } }
         public string method { get; set; }
         public int timeout { get; set; }
-        public int redirectLimit { get; set; } = 32;
-        public bool chunkedTransfer { get; set; }
-        public bool useHttpContinue { get; set; } = true;
         public DownloadHandler downloadHandler { get; set; }
         public UploadHandler uploadHandler { get; set; }
         public CertificateHandler certificateHandler { get; set; }
-        public bool disposeCertificateHandlerOnDispose { get; set; } = true;
-        public bool disposeDownloadHandlerOnDispose { get; set; } = true;
-        public bool disposeUploadHandlerOnDispose { get; set; } = true;
 
         public long responseCode { get; private set; }
         public string error { get; private set; }
-        public bool isDone { get; private set; }
         public Result result { get; private set; }
         public bool isNetworkError { get { return result == Result.ConnectionError; } }
         public bool isHttpError { get { return result == Result.ProtocolError; } }
-        public bool isModifiable { get { return !sent; } }
-        public float downloadProgress { get { return isDone ? 1 : 0; } }
-        public float uploadProgress { get { return isDone ? 1 : 0; } }
-        public ulong downloadedBytes { get { return downloadHandler == null || downloadHandler.data == null ? 0UL : (ulong)downloadHandler.data.Length; } }
-        public ulong uploadedBytes { get { return uploadHandler == null || uploadHandler.data == null ? 0UL : (ulong)uploadHandler.data.Length; } }
 
         public void SetRequestHeader(string name, string value)
         {
@@ -166,45 +117,9 @@ namespace UnityEngine.Networking
             requestHeaders[name] = value;
         }
 
-        public string GetRequestHeader(string name)
-        {
-            string v;
-            return requestHeaders.TryGetValue(name, out v) ? v : null;
-        }
-
-        public string GetResponseHeader(string name)
-        {
-            string v;
-            return responseHeaders.TryGetValue(name, out v) ? v : null;
-        }
-
-        public Dictionary<string, string> GetResponseHeaders() { return responseHeaders; }
-
         public static UnityWebRequest Get(string uri)
         {
             return new UnityWebRequest(uri, kHttpVerbGET, new DownloadHandlerBuffer(), null);
-        }
-
-        public static UnityWebRequest Delete(string uri) { return new UnityWebRequest(uri, kHttpVerbDELETE); }
-        public static UnityWebRequest Head(string uri) { return new UnityWebRequest(uri, kHttpVerbHEAD); }
-
-        // as Unity: the string is URL-escaped and sent as application/x-www-form-urlencoded
-        public static UnityWebRequest Post(string uri, string postData)
-        {
-            return FormPost(uri, Encoding.UTF8.GetBytes(string.IsNullOrEmpty(postData) ? "" : Uri.EscapeDataString(postData)));
-        }
-
-        // the raw string with the given content type (newer Unity)
-        public static UnityWebRequest Post(string uri, string postData, string contentType)
-        {
-            UnityWebRequest r = new UnityWebRequest(uri, kHttpVerbPOST, new DownloadHandlerBuffer(), new UploadHandlerRaw(Encoding.UTF8.GetBytes(postData ?? "")));
-            r.uploadHandler.contentType = contentType;
-            return r;
-        }
-
-        public static UnityWebRequest Post(string uri, WWWForm formData)
-        {
-            return FormPost(uri, formData == null ? new byte[0] : formData.data);
         }
 
         public static UnityWebRequest Post(string uri, Dictionary<string, string> formFields)
@@ -219,13 +134,6 @@ namespace UnityEngine.Networking
             return r;
         }
 
-        public static UnityWebRequest Put(string uri, string bodyData) { return Put(uri, Encoding.UTF8.GetBytes(bodyData ?? "")); }
-
-        public static UnityWebRequest Put(string uri, byte[] bodyData)
-        {
-            return new UnityWebRequest(uri, kHttpVerbPUT, new DownloadHandlerBuffer(), new UploadHandlerRaw(bodyData));
-        }
-
         internal static string Encode(IEnumerable<KeyValuePair<string, string>> fields)
         {
             StringBuilder sb = new StringBuilder();
@@ -238,16 +146,13 @@ namespace UnityEngine.Networking
             return sb.ToString();
         }
 
-        public static string EscapeURL(string s) { return Uri.EscapeDataString(s); }
-        public static string UnEscapeURL(string s) { return Uri.UnescapeDataString(s.Replace('+', ' ')); }
-
         static readonly Dictionary<string, Task> lanes = new Dictionary<string, Task>();
 
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
             if (sent) throw new InvalidOperationException("UnityWebRequest has already been sent");
             sent = true;
-            operation = new UnityWebRequestAsyncOperation { webRequest = this };
+            operation = new UnityWebRequestAsyncOperation();
             if (downloadHandler == null) downloadHandler = new DownloadHandlerBuffer();
             result = Result.InProgress;
             pending++;
@@ -260,8 +165,6 @@ namespace UnityEngine.Networking
                 headers["Content-Type"] = uploadHandler.contentType;
             CertificateHandler cert = certificateHandler;
             int seconds = timeout;
-            cancel = new CancellationTokenSource();
-            CancellationToken token = cancel.Token;
             // requests to one host go one at a time in the order sent, as over one connection
             string lane = Uri.TryCreate(target, UriKind.Absolute, out Uri laneUri) ? laneUri.Authority : "";
             lock (lanes)
@@ -271,24 +174,14 @@ namespace UnityEngine.Networking
                 lanes[lane] = Task.Run(async () =>
                 {
                     if (previous != null) await previous;
-                    Outcome o = await Perform(target, verb, headers, body, cert, seconds, token);
+                    Outcome o = await Perform(target, verb, headers, body, cert, seconds);
                     completions.Enqueue(new KeyValuePair<int, Action>(gen, () => Finish(o)));
                 });
             }
             return operation;
         }
 
-        public UnityWebRequestAsyncOperation Send() { return SendWebRequest(); }
-
-        public void Abort()
-        {
-            if (cancel != null && !isDone) cancel.Cancel();
-        }
-
-        public void Dispose()
-        {
-            if (disposeCertificateHandlerOnDispose && certificateHandler != null) certificateHandler.Dispose();
-        }
+        public void Dispose() { }
 
         sealed class Outcome
         {
@@ -296,11 +189,10 @@ namespace UnityEngine.Networking
             public byte[] body;
             public string error;
             public Result result;
-            public Dictionary<string, string> headers = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
         }
 
         static async Task<Outcome> Perform(string url, string verb, Dictionary<string, string> headers, byte[] body, CertificateHandler cert,
-            int seconds, CancellationToken aborted)
+            int seconds)
         {
             Outcome o = new Outcome();
             bool certRefused = false;
@@ -325,7 +217,6 @@ namespace UnityEngine.Networking
             }
             using (HttpClient client = new HttpClient(handler) { Timeout = Timeout.InfiniteTimeSpan })
             using (CancellationTokenSource timer = seconds > 0 ? new CancellationTokenSource(TimeSpan.FromSeconds(seconds)) : new CancellationTokenSource())
-            using (CancellationTokenSource both = CancellationTokenSource.CreateLinkedTokenSource(timer.Token, aborted))
             {
                 try
                 {
@@ -344,12 +235,10 @@ namespace UnityEngine.Networking
                             request.Headers.TryAddWithoutValidation(h.Key, h.Value);
                         }
                     }
-                    using (HttpResponseMessage response = await client.SendAsync(request, both.Token))
+                    using (HttpResponseMessage response = await client.SendAsync(request, timer.Token))
                     {
-                        o.body = await response.Content.ReadAsByteArrayAsync(both.Token);
+                        o.body = await response.Content.ReadAsByteArrayAsync(timer.Token);
                         o.code = (long)response.StatusCode;
-                        foreach (KeyValuePair<string, IEnumerable<string>> h in response.Headers) o.headers[h.Key] = string.Join(", ", h.Value);
-                        foreach (KeyValuePair<string, IEnumerable<string>> h in response.Content.Headers) o.headers[h.Key] = string.Join(", ", h.Value);
                         if (o.code >= 400)
                         {
                             o.result = Result.ProtocolError;
@@ -364,7 +253,7 @@ namespace UnityEngine.Networking
                 catch (OperationCanceledException)
                 {
                     o.result = Result.ConnectionError;
-                    o.error = aborted.IsCancellationRequested ? "Request aborted" : "Request timeout";
+                    o.error = "Request timeout";
                 }
                 catch (Exception e)
                 {
@@ -401,9 +290,7 @@ namespace UnityEngine.Networking
             responseCode = o.code;
             error = o.error;
             result = o.result;
-            responseHeaders = o.headers;
             if (o.body != null && downloadHandler != null) downloadHandler.Receive(o.body);
-            isDone = true;
             operation.Complete();
         }
 

@@ -25,13 +25,10 @@ namespace UnityEngine
         static readonly Dictionary<string, JsonElement> specs = new Dictionary<string, JsonElement>();
         static readonly Dictionary<string, Object> placeholders = new Dictionary<string, Object>();
         static readonly Dictionary<string, Type> typeCache = new Dictionary<string, Type>();
-        static readonly string[] textExtensions = { ".json", ".txt", ".bytes", ".xml", ".csv", ".html", ".htm", ".yaml", ".yml", ".md" };
 
         sealed class BuildState
         {
             public bool template;
-            public GameObject outerRoot;
-            public int depth;
             public readonly List<Action> deferred = new List<Action>();
         }
 
@@ -55,7 +52,7 @@ namespace UnityEngine
             return rel;
         }
 
-        // sprites, textures, clips, materials and other non-scene asset types
+        // sprites, textures, clips and other non-scene asset types
         internal static bool IsArtType(Type type)
         {
             return type != null && typeof(Object).IsAssignableFrom(type) && type != typeof(Object) && type != typeof(GameObject)
@@ -69,7 +66,6 @@ namespace UnityEngine
                 Debug.LogError("LoadAsset: empty path");
                 return null;
             }
-            if (type == null) type = typeof(Object);
             string rel = Normalize(assetPath);
             if (IsArtType(type)) return Placeholder(rel, type);
             string ext = Path.GetExtension(rel).ToLowerInvariant();
@@ -77,17 +73,11 @@ namespace UnityEngine
             {
                 GameObject template = GetTemplate(rel);
                 if (template == null) return null;
-                if (typeof(Component).IsAssignableFrom(type) || type.IsInterface)
-                {
-                    Component c = template.GetComponent(type);
-                    if (c == null) Debug.LogError("LoadAsset: " + rel + " has no " + type.Name);
-                    return c;
-                }
                 if (type.IsAssignableFrom(typeof(GameObject))) return template;
                 Debug.LogError("LoadAsset: " + rel + " is a prefab, not a " + type.Name);
                 return null;
             }
-            if (type == typeof(TextAsset) || Array.IndexOf(textExtensions, ext) >= 0)
+            if (type == typeof(TextAsset))
             {
                 string full = FullPath(rel);
                 if (!File.Exists(full))
@@ -96,24 +86,6 @@ namespace UnityEngine
                     return null;
                 }
                 return new TextAsset(File.ReadAllBytes(full)) { name = Path.GetFileNameWithoutExtension(rel) };
-            }
-            if (type == typeof(Object))
-            {
-                switch (ext)
-                {
-                    case ".png":
-                    case ".jpg":
-                    case ".jpeg":
-                    case ".tga":
-                    case ".psd":
-                        return Placeholder(rel, typeof(Texture2D));
-                    case ".mp3":
-                    case ".wav":
-                    case ".ogg":
-                        return Placeholder(rel, typeof(AudioClip));
-                    case ".mat":
-                        return Placeholder(rel, typeof(Material));
-                }
             }
             Debug.LogError("LoadAsset: cannot load " + rel + " as " + type.Name);
             return null;
@@ -130,21 +102,13 @@ namespace UnityEngine
                 Texture2D tex = new Texture2D(2, 2) { name = rel };
                 o = Sprite.Create(tex, new Rect(0, 0, 2, 2), new Vector2(0.5f, 0.5f));
             }
-            else if (type == typeof(Texture) || type.IsAbstract)
+            else if (type == typeof(Texture))
             {
                 o = new Texture2D(2, 2);
             }
             else
             {
-                try
-                {
-                    o = (Object)Activator.CreateInstance(type, true);
-                }
-                catch (Exception e)
-                {
-                    Debug.LogError("LoadAsset: cannot make a placeholder " + type.Name + ": " + e.Message);
-                    return null;
-                }
+                o = (Object)Activator.CreateInstance(type, true);
             }
             o.name = rel;
             placeholders[key] = o;
@@ -158,8 +122,7 @@ namespace UnityEngine
             JsonElement? spec = LoadSpec(rel);
             if (spec == null) return null;
             BuildState st = new BuildState { template = true };
-            template = BuildNode(spec.Value, null, st, rel, null, null, null);
-            st.outerRoot = template;
+            template = BuildNode(spec.Value, null, st, rel, null, null);
             foreach (Action a in st.deferred) a();
             template.prefabSource = new PrefabSource { path = rel, spec = spec.Value };
             templates[rel] = template;
@@ -178,8 +141,7 @@ namespace UnityEngine
             }
             try
             {
-                JsonDocumentOptions options = new JsonDocumentOptions { AllowTrailingCommas = true, CommentHandling = JsonCommentHandling.Skip };
-                spec = JsonDocument.Parse(File.ReadAllText(full), options).RootElement;
+                spec = JsonDocument.Parse(File.ReadAllText(full)).RootElement;
             }
             catch (Exception e)
             {
@@ -194,8 +156,7 @@ namespace UnityEngine
         internal static GameObject BuildLive(PrefabSource source)
         {
             BuildState st = new BuildState { template = false };
-            GameObject root = BuildNode(source.spec, null, st, source.path, null, null, null);
-            st.outerRoot = root;
+            GameObject root = BuildNode(source.spec, null, st, source.path, null, null);
             foreach (Action a in st.deferred) a();
             return root;
         }
@@ -215,62 +176,41 @@ namespace UnityEngine
             return null;
         }
 
-        static GameObject BuildNode(JsonElement spec, Transform parent, BuildState st, string path, GameObject ctxRoot, string nameOverride, bool? activeOverride)
+        static GameObject BuildNode(JsonElement spec, Transform parent, BuildState st, string path, GameObject ctxRoot, string nameOverride)
         {
-            if (++st.depth > 64) throw new InvalidOperationException("Prefab " + path + ": nesting too deep (a prefab that contains itself?)");
-            try
+            string nested = Str(spec, "prefab");
+            if (nested != null)
             {
-                string nested = Str(spec, "prefab");
-                if (nested != null)
-                {
-                    string nestedPath = Normalize(nested);
-                    JsonElement? inner = LoadSpec(nestedPath);
-                    GameObject node;
-                    if (inner == null)
-                        node = BuildNode(default(JsonElement), parent, st, path, ctxRoot, Str(spec, "name") ?? Path.GetFileNameWithoutExtension(nestedPath), Bool(spec, "active"));
-                    else
-                        node = BuildNode(inner.Value, parent, st, nestedPath, null, Str(spec, "name"), Bool(spec, "active"));
-                    AddContent(spec, node, st, path, ctxRoot ?? node);
-                    return node;
-                }
+                string nestedPath = Normalize(nested);
+                return BuildNode(LoadSpec(nestedPath).Value, parent, st, nestedPath, null, Str(spec, "name"));
+            }
 
-                string name = nameOverride ?? Str(spec, "name") ?? "GameObject";
-                GameObject go = new GameObject(name, true, st.template);
-                go.activeSelfField = activeOverride ?? Bool(spec, "active") ?? true;
-                if (parent != null)
-                {
-                    go.transformField.parentField = parent;
-                    parent.children.Add(go.transformField);
-                }
-                else if (!st.template)
-                {
-                    go.suspended = true;
-                }
-                AddContent(spec, go, st, path, ctxRoot ?? go);
-                return go;
-            }
-            finally
+            string name = nameOverride ?? Str(spec, "name") ?? "GameObject";
+            GameObject go = new GameObject(name, true, st.template);
+            go.activeSelfField = Bool(spec, "active") ?? true;
+            if (parent != null)
             {
-                st.depth--;
+                go.transformField.parentField = parent;
+                parent.children.Add(go.transformField);
             }
+            else if (!st.template)
+            {
+                go.suspended = true;
+            }
+            AddContent(spec, go, st, path, ctxRoot ?? go);
+            return go;
         }
 
         static void AddContent(JsonElement spec, GameObject go, BuildState st, string path, GameObject ctxRoot)
         {
-            if (spec.ValueKind != JsonValueKind.Object) return;
             JsonElement list;
             if (spec.TryGetProperty("components", out list) && list.ValueKind == JsonValueKind.Array)
             {
                 foreach (JsonElement entry in list.EnumerateArray())
                 {
                     string typeName = Str(entry, "type");
-                    if (typeName == null)
-                    {
-                        Debug.LogError("Prefab " + path + ": a component of '" + go.name + "' has no \"type\"");
-                        continue;
-                    }
                     Component target;
-                    if (typeName == "RectTransform" || typeName == "Transform" || typeName == "UnityEngine.RectTransform" || typeName == "UnityEngine.Transform")
+                    if (typeName == "RectTransform")
                     {
                         target = go.transformField;
                     }
@@ -283,10 +223,7 @@ namespace UnityEngine
                             continue;
                         }
                         target = Engine.AddComponent(go, t, false);
-                        if (target == null) continue;
                     }
-                    bool? enabled = Bool(entry, "enabled");
-                    if (enabled.HasValue && target is Behaviour) ((Behaviour)target).enabled = enabled.Value;
                     JsonElement fields;
                     if (entry.TryGetProperty("fields", out fields) && fields.ValueKind == JsonValueKind.Object)
                     {
@@ -296,21 +233,20 @@ namespace UnityEngine
                     JsonElement onClick;
                     if (entry.TryGetProperty("onClick", out onClick) && onClick.ValueKind == JsonValueKind.Array)
                     {
-                        Button button = target as Button;
-                        if (button == null) Debug.LogError("Prefab " + path + ": \"onClick\" on '" + typeName + "' which is not a Button");
-                        else st.deferred.Add(() => BindOnClick(button, onClick, ctxRoot, st.outerRoot, path));
+                        Button button = (Button)target;
+                        st.deferred.Add(() => BindOnClick(button, onClick, path));
                     }
                 }
             }
             if (spec.TryGetProperty("children", out list) && list.ValueKind == JsonValueKind.Array)
             {
-                foreach (JsonElement child in list.EnumerateArray()) BuildNode(child, go.transformField, st, path, ctxRoot, null, null);
+                foreach (JsonElement child in list.EnumerateArray()) BuildNode(child, go.transformField, st, path, ctxRoot, null);
             }
         }
 
         // ------------------------------------------------------------ types
 
-        // full name wins; a simple name prefers the global namespace, then UnityEngine/TMPro
+        // a simple name prefers the global namespace, then UnityEngine/TMPro
         internal static Type ResolveType(string name, bool component)
         {
             string key = (component ? "c|" : "t|") + name;
@@ -324,11 +260,6 @@ namespace UnityEngine
             {
                 TryLoad("Game");
                 TryLoad("Plugins");
-                found = Search(name, component);
-            }
-            if (found == null && !IsLoaded("FarmHotUpdate"))
-            {
-                TryLoad("FarmHotUpdate");
                 found = Search(name, component);
             }
             if (found != null)
@@ -356,11 +287,10 @@ namespace UnityEngine
         static Type Search(string name, bool component)
         {
             List<Type> candidates = new List<Type>();
-            string nestedName = name.Replace('.', '+');
             foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
             {
                 if (a.IsDynamic) continue;
-                Type exact = a.GetType(name, false) ?? (name.Contains(".") ? TryNested(a, name) : null);
+                Type exact = a.GetType(name, false);
                 if (exact != null && (!component || typeof(Component).IsAssignableFrom(exact))) return exact;
                 Type[] types;
                 try { types = a.GetTypes(); }
@@ -368,7 +298,7 @@ namespace UnityEngine
                 catch (Exception) { continue; }
                 foreach (Type t in types)
                 {
-                    if (t == null || t.Name != name && !(t.FullName != null && t.FullName.EndsWith("+" + nestedName, StringComparison.Ordinal))) continue;
+                    if (t == null || t.Name != name) continue;
                     if (component && !typeof(Component).IsAssignableFrom(t)) continue;
                     candidates.Add(t);
                 }
@@ -383,19 +313,6 @@ namespace UnityEngine
                 if (t.Namespace.StartsWith("UnityEngine", StringComparison.Ordinal) || t.Namespace == "TMPro") return t;
             }
             return candidates[0];
-        }
-
-        // "Outer.Inner" for a nested type
-        static Type TryNested(Assembly a, string name)
-        {
-            int dot = name.LastIndexOf('.');
-            while (dot > 0)
-            {
-                Type t = a.GetType(name.Substring(0, dot) + "+" + name.Substring(dot + 1).Replace('.', '+'), false);
-                if (t != null) return t;
-                dot = name.LastIndexOf('.', dot - 1);
-            }
-            return null;
         }
 
         // ------------------------------------------------------------ fields
@@ -421,86 +338,49 @@ namespace UnityEngine
                     Debug.LogError("Prefab " + path + ": " + target.GetType().Name + "." + p.Name + ": " + e.Message);
                     continue;
                 }
-                if (value == Skip) continue;
                 if (member is FieldInfo) ((FieldInfo)member).SetValue(target, value);
                 else ((PropertyInfo)member).GetSetMethod(true).Invoke(target, new[] { value });
             }
         }
 
-        internal static MemberInfo FindMember(Type type, string name)
+        static MemberInfo FindMember(Type type, string name)
         {
             const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
-            for (int pass = 0; pass < 2; pass++)
+            for (Type t = type; t != null && t != typeof(object); t = t.BaseType)
             {
-                StringComparison cmp = pass == 0 ? StringComparison.Ordinal : StringComparison.OrdinalIgnoreCase;
-                for (Type t = type; t != null && t != typeof(object); t = t.BaseType)
+                foreach (FieldInfo f in t.GetFields(flags))
                 {
-                    foreach (FieldInfo f in t.GetFields(flags))
-                    {
-                        if (string.Equals(f.Name, name, cmp) && !f.IsInitOnly) return f;
-                    }
-                    foreach (PropertyInfo p in t.GetProperties(flags))
-                    {
-                        if (string.Equals(p.Name, name, cmp) && p.GetSetMethod(true) != null && p.GetIndexParameters().Length == 0) return p;
-                    }
+                    if (f.Name == name && !f.IsInitOnly) return f;
+                }
+                foreach (PropertyInfo p in t.GetProperties(flags))
+                {
+                    if (p.Name == name && p.GetSetMethod(true) != null && p.GetIndexParameters().Length == 0) return p;
                 }
             }
             return null;
         }
 
-        static readonly object Skip = new object();
-
         static object Convert(JsonElement v, Type t, GameObject ctxRoot, string path)
         {
-            if (v.ValueKind == JsonValueKind.Null) return t.IsValueType ? Activator.CreateInstance(t) : null;
-            Type under = Nullable.GetUnderlyingType(t);
-            if (under != null) t = under;
-
-            if (t == typeof(string)) return v.ValueKind == JsonValueKind.String ? v.GetString() : v.GetRawText();
-            if (t == typeof(bool)) return v.ValueKind == JsonValueKind.String ? bool.Parse(v.GetString()) : v.GetBoolean();
-            if (t.IsEnum)
+            if (t == typeof(string)) return v.GetString();
+            if (t == typeof(bool)) return v.GetBoolean();
+            if (t.IsPrimitive) return System.Convert.ChangeType(v.GetDouble(), t, CultureInfo.InvariantCulture);
+            if (t == typeof(Vector2) || t == typeof(Vector3))
             {
-                if (v.ValueKind == JsonValueKind.Number) return Enum.ToObject(t, v.GetInt64());
-                return Enum.Parse(t, v.GetString(), true);
-            }
-            if (t.IsPrimitive || t == typeof(decimal))
-            {
-                double d = v.ValueKind == JsonValueKind.String ? double.Parse(v.GetString(), CultureInfo.InvariantCulture) : v.GetDouble();
-                return System.Convert.ChangeType(d, t, CultureInfo.InvariantCulture);
+                float[] n = Numbers(v);
+                return t == typeof(Vector2) ? (object)new Vector2(n[0], n[1]) : new Vector3(n[0], n[1], n[2]);
             }
             if (v.ValueKind == JsonValueKind.Array)
             {
-                float[] n = Numbers(v);
-                if (t == typeof(Vector2) && n != null) return new Vector2(At(n, 0), At(n, 1));
-                if (t == typeof(Vector3) && n != null) return new Vector3(At(n, 0), At(n, 1), At(n, 2));
-                if (t == typeof(Vector4) && n != null) return new Vector4(At(n, 0), At(n, 1), At(n, 2), At(n, 3));
-                if (t == typeof(Color) && n != null) return new Color(At(n, 0), At(n, 1), At(n, 2), n.Length > 3 ? n[3] : 1);
-                if (t == typeof(Rect) && n != null) return new Rect(At(n, 0), At(n, 1), At(n, 2), At(n, 3));
-                if (t == typeof(Quaternion) && n != null)
-                    return n.Length == 4 ? new Quaternion(n[0], n[1], n[2], n[3]) : Quaternion.Euler(At(n, 0), At(n, 1), At(n, 2));
-                if (t.IsArray)
-                {
-                    Type et = t.GetElementType();
-                    Array arr = Array.CreateInstance(et, v.GetArrayLength());
-                    int i = 0;
-                    foreach (JsonElement e in v.EnumerateArray()) arr.SetValue(Convert(e, et, ctxRoot, path), i++);
-                    return arr;
-                }
-                if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))
-                {
-                    Type et = t.GetGenericArguments()[0];
-                    IList list = (IList)Activator.CreateInstance(t);
-                    foreach (JsonElement e in v.EnumerateArray()) list.Add(Convert(e, et, ctxRoot, path));
-                    return list;
-                }
-                throw new InvalidOperationException("a JSON array cannot become a " + t.Name);
+                Type et = t.GetGenericArguments()[0];
+                IList list = (IList)Activator.CreateInstance(t);
+                foreach (JsonElement e in v.EnumerateArray()) list.Add(Convert(e, et, ctxRoot, path));
+                return list;
             }
-            if (v.ValueKind == JsonValueKind.String && (typeof(Object).IsAssignableFrom(t) || t.IsInterface))
+            if (v.ValueKind == JsonValueKind.String)
             {
                 string s = v.GetString();
-                if (s.StartsWith("@", StringComparison.Ordinal)) return LoadAsset(s.Substring(1), t);
                 if (IsArtType(t)) return Placeholder(s, t);
-                if (t == typeof(TextAsset)) return LoadAsset(s, t);
                 GameObject node = ResolvePath(ctxRoot, s, path);
                 if (node == null) return null;
                 if (t.IsAssignableFrom(typeof(GameObject))) return node;
@@ -508,40 +388,23 @@ namespace UnityEngine
                 if (c == null) Debug.LogError("Prefab " + path + ": node '" + s + "' has no " + t.Name);
                 return c;
             }
-            if (v.ValueKind == JsonValueKind.Object)
-            {
-                object o = t.IsValueType ? Activator.CreateInstance(t) : CreateInstance(t);
-                SetMembers(o, v, ctxRoot, path);
-                return o;
-            }
-            throw new InvalidOperationException("cannot convert " + v.GetRawText() + " to " + t.Name);
-        }
-
-        static object CreateInstance(Type t)
-        {
-            try { return Activator.CreateInstance(t, true); }
-            catch (MissingMethodException) { return System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t); }
+            object o = Activator.CreateInstance(t);
+            SetMembers(o, v, ctxRoot, path);
+            return o;
         }
 
         static float[] Numbers(JsonElement v)
         {
             float[] n = new float[v.GetArrayLength()];
             int i = 0;
-            foreach (JsonElement e in v.EnumerateArray())
-            {
-                if (e.ValueKind != JsonValueKind.Number) return null;
-                n[i++] = e.GetSingle();
-            }
+            foreach (JsonElement e in v.EnumerateArray()) n[i++] = e.GetSingle();
             return n;
         }
-
-        static float At(float[] n, int i) { return i < n.Length ? n[i] : 0; }
 
         // "" = the prefab's root, "A/B" = child A then its child B (inactive ones too)
         static GameObject ResolvePath(GameObject ctxRoot, string rel, string path)
         {
             GameObject found = Walk(ctxRoot, rel);
-            if (found == null && rel.StartsWith(ctxRoot.name + "/", StringComparison.Ordinal)) found = Walk(ctxRoot, rel.Substring(ctxRoot.name.Length + 1));
             if (found == null) Debug.LogError("Prefab " + path + ": no node '" + rel + "' under '" + ctxRoot.name + "'");
             return found;
         }
@@ -563,25 +426,13 @@ namespace UnityEngine
             return t.gameObject;
         }
 
-        // "Type.method" or "Type.method:arg"; target = that component on the button's node, its ancestors, or anywhere in the prefab
-        static void BindOnClick(Button button, JsonElement calls, GameObject ctxRoot, GameObject outerRoot, string path)
+        // "Type.method"; target = that component on the button's node or its ancestors
+        static void BindOnClick(Button button, JsonElement calls, string path)
         {
             foreach (JsonElement item in calls.EnumerateArray())
             {
-                string s = item.ValueKind == JsonValueKind.String ? item.GetString() : null;
-                string arg = null;
-                int colon = s == null ? -1 : s.IndexOf(':');
-                if (colon >= 0)
-                {
-                    arg = s.Substring(colon + 1);
-                    s = s.Substring(0, colon);
-                }
-                int dot = s == null ? -1 : s.LastIndexOf('.');
-                if (dot <= 0)
-                {
-                    Debug.LogError("Prefab " + path + ": onClick entry " + item.GetRawText() + " is not \"Type.method\"");
-                    continue;
-                }
+                string s = item.GetString();
+                int dot = s.LastIndexOf('.');
                 string typeName = s.Substring(0, dot);
                 string methodName = s.Substring(dot + 1);
                 Type t = ResolveType(typeName, false);
@@ -591,48 +442,31 @@ namespace UnityEngine
                     continue;
                 }
                 Component target = button.gameObject.GetComponentInParent(t);
-                if (target == null) target = ctxRoot.GetComponentInChildren(t, true);
-                if (target == null && outerRoot != null) target = outerRoot.GetComponentInChildren(t, true);
                 if (target == null)
                 {
                     Debug.LogError("Prefab " + path + ": onClick target " + typeName + " not found for '" + button.name + "'");
                     continue;
                 }
-                MethodInfo m = FindCallable(target.GetType(), methodName, arg == null ? 0 : 1);
+                MethodInfo m = FindCallable(target.GetType(), methodName);
                 if (m == null)
                 {
-                    Debug.LogError("Prefab " + path + ": " + typeName + " has no method " + methodName + " taking " + (arg == null ? "no" : "one") + " argument");
+                    Debug.LogError("Prefab " + path + ": " + typeName + " has no method " + methodName + " taking no argument");
                     continue;
                 }
-                object[] args = null;
-                if (arg != null)
-                {
-                    Type pt = m.GetParameters()[0].ParameterType;
-                    args = new[] { ConvertArg(arg, pt) };
-                }
-                button.onClick.AddPersistent(target, m, args);
+                button.onClick.AddPersistent(target, m);
             }
         }
 
-        static MethodInfo FindCallable(Type type, string name, int paramCount)
+        static MethodInfo FindCallable(Type type, string name)
         {
             for (Type t = type; t != null && t != typeof(object); t = t.BaseType)
             {
                 foreach (MethodInfo m in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (m.Name == name && m.GetParameters().Length == paramCount && !m.IsGenericMethodDefinition) return m;
+                    if (m.Name == name && m.GetParameters().Length == 0 && !m.IsGenericMethodDefinition) return m;
                 }
             }
             return null;
-        }
-
-        static object ConvertArg(string arg, Type t)
-        {
-            if (t == typeof(string)) return arg;
-            if (t.IsEnum) return Enum.Parse(t, arg, true);
-            if (t == typeof(bool)) return bool.Parse(arg);
-            if (typeof(Object).IsAssignableFrom(t) && arg.StartsWith("@", StringComparison.Ordinal)) return LoadAsset(arg.Substring(1), t);
-            return System.Convert.ChangeType(arg, t, CultureInfo.InvariantCulture);
         }
     }
 
@@ -690,8 +524,6 @@ namespace UnityEngine
 
         static void CopyFields(object src, object dst, Dictionary<Object, Object> map)
         {
-            Behaviour sb = src as Behaviour;
-            if (sb != null) ((Behaviour)dst).enabled = sb.enabled;
             for (Type t = src.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component) && t != typeof(Object) && t != typeof(object); t = t.BaseType)
             {
                 bool engine = IsEngineType(t);
@@ -726,7 +558,7 @@ namespace UnityEngine
                 {
                     Object target;
                     if (!map.TryGetValue(pc.target, out target)) target = pc.target;
-                    copy.AddPersistent(target, pc.method, pc.args);
+                    copy.AddPersistent(target, pc.method);
                 }
                 return copy;
             }
