@@ -46,10 +46,11 @@ public class LoginTests
         GameRun.Start();
         System.Net.Sockets.TcpListener silent = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
         silent.Start();
-        int accepted = 0;
+        // the accepted connections are kept open, so the requests wait until their time-out
+        List<System.Net.Sockets.TcpClient> accepted = new List<System.Net.Sockets.TcpClient>();
         System.Threading.Tasks.Task.Run(async () =>
         {
-            try { while (true) { await silent.AcceptTcpClientAsync(); accepted++; } }
+            try { while (true) { System.Net.Sockets.TcpClient client = await silent.AcceptTcpClientAsync(); lock (accepted) accepted.Add(client); } }
             catch (System.Exception) { }
         });
         try
@@ -64,7 +65,7 @@ public class LoginTests
 
             Engine.Click("AlertPanel/Content/ButtonOK");
             Engine.Settle();
-            Assert.Equal(2, accepted);
+            Assert.Equal(2, accepted.Count);
         }
         finally
         {
