@@ -6,8 +6,9 @@ using AnyThinkAds.Api;
 
 /// <summary>
 /// Rewarded video, interstitial (full and half screen) and native ads through the AnyThink SDK. A
-/// closed rewarded video runs its callback and sends QMsgType.RewardedVideoClosed with the type that
-/// opened it and the callback; every shown ad is loaded again for the next time.
+/// rewarded video closed with its reward is told to the server (ad/finish), runs its callback and
+/// sends QMsgType.RewardedVideoClosed with the type that opened it and the callback; every shown ad
+/// is loaded again for the next time.
 /// </summary>
 public class AnyThinkManager : MonoBehaviour, ATRewardedVideoListener, ATInterstitialAdListener
 {
@@ -86,6 +87,7 @@ public class AnyThinkManager : MonoBehaviour, ATRewardedVideoListener, ATInterst
         {
             return;
         }
+        HttpManager.Instance.RequestADFinish();
         if (callback != null)
         {
             callback();

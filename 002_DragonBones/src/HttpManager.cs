@@ -1396,6 +1396,12 @@ public class HttpManager : MonoBehaviour,IMsgSender
                 }
                 else
                 {
+                    if (rewardInfo.rewardID == 2)
+                    {
+                        PlayerInfo.Instance.setGold(rewardInfo.rewardNum);
+                        QMsgSender.Instance.SendLogicMsg(QMsgType.RefreshMoney);
+                        QMsgDispatcher.SendLogicMsg(QMsgSender.Instance, QMsgType.MainPanel_UpdateGold);
+                    }
                     RequestAddProp(rewardInfo.rewardID, 0);
                 }
             }

@@ -164,7 +164,14 @@ public class MainPanelTests
         Transform bar = Engine.Find("MainPanel/Middle/CashProgress/ImageCashProgressMask").transform;
         Assert.Equal(0, ((RectTransform)bar).sizeDelta.x);
 
-        GameRun.User.tasks[12060].finishNum = 3;
+        for (int i = 0; i < 3; i++)
+        {
+            Engine.Click("FarmHud/Diamond/ButtonAddDiamond");
+            Engine.Step();
+            Engine.Click("WatchVideoGetRewardPanel/Content/ButtonGet");
+            Engine.Settle();
+        }
+        Assert.Equal(3, GameRun.User.tasks[12060].finishNum);
         Engine.Advance(20);
         Engine.Settle();
         Assert.Equal("再观看2次视频又可提现啦", Text("MainPanel/Middle/CashProgress/TextTaskDes"));

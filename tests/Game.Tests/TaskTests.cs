@@ -196,14 +196,28 @@ public class TaskTests
         QMsgDispatcher.SendLogicMsg(QMsgSender.Instance, QMsgType.Farm_Goto_Next_Guide_Step, 7);
         Assert.True(Tip("您已绑定过微信！"));
 
+        GameRun.User.tasks[12043].finish = true;
+        Engine.Click("GetCashPanel/Content/ButtonBack");
+        Engine.Click("ButtonDailyReward");
+        Engine.Settle();
+        Engine.Click(Rows("DailyRewardPanel").First(r => Active(r, "ButtonGet")).GetChildByName("ButtonGet").gameObject);
+        Engine.Settle();
+        Assert.Equal(203000, GameRun.User.income);
+        Assert.Equal(StaticFunction.Instance.ConvertFloatToKString(203000), Text("FarmHud/RedEnvelope/TextRedEnvelopeCount"));
+        Assert.Equal(StaticFunction.Instance.FormatFloatDot2(203000) + "元", Text("MainPanel/Top/Diamond/TextDiamond"));
+        Engine.Click("DailyRewardPanel/Content/ButtonBack");
+        Engine.Click("ButtonGetCash");
+        Engine.Settle();
+        Assert.Equal("203000", Text("GetCashPanel/Content/TextRedEnvelope"));
+
         for (int i = 0; i < 7; i++)
         {
             Engine.Click("GetCashPanel/Content/Scroll/ScrollContent/GetCashRender/ButtonGet");
             Engine.Settle();
         }
         Assert.Equal(7, GameRun.User.withdraws.Count);
-        Assert.Equal(84000, GameRun.User.income);
-        Assert.Equal("84000", Text("GetCashPanel/Content/TextRedEnvelope"));
+        Assert.Equal(87000, GameRun.User.income);
+        Assert.Equal("87000", Text("GetCashPanel/Content/TextRedEnvelope"));
 
         Engine.Click("GetCashPanel/Content/ButtonRecord");
         Engine.Settle();
