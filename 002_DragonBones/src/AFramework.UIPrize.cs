@@ -241,9 +241,6 @@ public class UIPrize : MonoBehaviour,IMsgReceiver
 
     private void startDraw(params object[] paramList)
     {
-        // Set before the code check, so a non-200 reply or unmatched prizeId leaves the wheel
-        // locked.
-        isPlaying = true;
         JsonData jsonData = (JsonData)paramList[0];
         if (int.Parse(jsonData["code"].ToString()) == 200)
         {
@@ -252,6 +249,7 @@ public class UIPrize : MonoBehaviour,IMsgReceiver
                 PrizeItem item = prizeList[i];
                 if (item.prizeId == jsonData["data"]["prizeId"].ToString())
                 {
+                    isPlaying = true;
                     this.prize_id = int.Parse(jsonData["data"]["id"].ToString());
                     this.awardInfo = item;
                     this.awardInfo.index = i;

@@ -227,13 +227,8 @@ public class onLineGift : MonoBehaviour, IMsgReceiver
         gold = float.Parse(item["value"].ToString());
         QMsgDispatcher.SendLogicMsg(QMsgSender.Instance, QMsgType.MainPanel_UpdateGold);
 
-        // The award panel opens only from the video-finished callback.
-        AnyThinkManager.Instance.ShowRewardedVideo(ShowRewardedVideoType.None.ToString(), videoOver);
-    }
-
-    void videoOver()
-    {
-        MainUIManager.Instance.ShowAwardPanel(gold);
+        // The award panel is shown by RequestProfitTaskGain's reply.
+        AnyThinkManager.Instance.ShowRewardedVideo(ShowRewardedVideoType.None.ToString());
     }
 
     void Update()

@@ -510,7 +510,10 @@ public class DataManager
     public void LoadLastResetProfitTaskTime()
     {
         if (!PlayerPrefs.HasKey("lastResetProfitTaskTime"))
+        {
             lastResetProfitTaskTime = StaticFunction.Instance.ConvertDateTimeToInt(System.DateTime.Now);
+            SaveLastResetProfitTaskTime();
+        }
         else
             lastResetProfitTaskTime = PlayerPrefs.GetInt("lastResetProfitTaskTime");
     }

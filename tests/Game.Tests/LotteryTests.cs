@@ -62,25 +62,37 @@ public class LotteryTests
     }
 
     [Fact]
-    public void SpinsPastTheFreeOnesGoThroughAVideoAndNoneStartsAtTheDailyMaximum()
+    public void SpinsPastTheFreeOnesGoThroughAVideoAndARefusedSpinLeavesTheWheelClosable()
     {
         GameRun.Start();
+        Engine.Click("FarmHud/ButtonLottery");
+        Engine.Settle();
+        for (int i = 0; i < 2; i++)
+        {
+            Engine.Click("LotteryPanel/Content/ButtonDraw");
+            Engine.Settle();
+        }
+        Engine.Click("LotteryPanel/Content/ButtonClose");
         OpenWheel();
         for (int i = 0; i < 3; i++)
             Spin("btn0");
         Assert.Null(Engine.Find("UIPrize/btn0"));
         Assert.Equal("7", Text("UIPrize/tishi1/num"));
 
-        for (int i = 0; i < 7; i++)
+        for (int i = 0; i < 5; i++)
             Spin("btn1");
+        Engine.Click("UIPrize/btn1");
+        Engine.Settle();
         GameServer.User user = GameRun.User;
-        Assert.Equal(7, ThinkingAnalyticsAPI.TrackedEvents.Count(e => e.eventName == BIEventName.lottery_ad.ToString()));
+        Assert.Equal(6, ThinkingAnalyticsAPI.TrackedEvents.Count(e => e.eventName == BIEventName.lottery_ad.ToString()));
         Assert.Equal(10, user.prizes.Count);
-        Assert.Equal("0", Text("UIPrize/tishi1/num"));
+        Assert.Equal("2", Text("UIPrize/tishi1/num"));
+        Assert.Equal("抽奖失败，今日抽奖次数已用完!", Text("TipsPanel/Content/TextTips"));
+        Assert.Equal(8, PlayerPrefs.GetInt("prizeNum"));
 
-        Spin("btn2");
-        Assert.Equal(10, user.prizes.Count);
-        Assert.Equal(10, PlayerPrefs.GetInt("prizeNum"));
+        Engine.Click("UIPrize/ButtonClose");
+        Engine.Step();
+        Assert.Null(Engine.Find("UIPrize"));
     }
 
     [Fact]
@@ -152,7 +164,8 @@ public class LotteryTests
         PlayerPrefs.SetInt("prizeNum", 10);
         PlayerPrefs.SetString("prizeTime", System.DateTime.Now.ToString("yyyy-MM-dd"));
         OpenWheel();
-        Assert.NotNull(Engine.Find("UIPrize/btn2"));
+        Spin("btn2");
+        Assert.Empty(GameRun.User.prizes);
         Engine.Click("UIPrize/ButtonClose");
         Engine.Step();
 

@@ -237,7 +237,7 @@ public class MainPanelTests
         Assert.Equal((float)user.income, PlayerInfo.Instance.gold);
         Assert.Equal(StaticFunction.Instance.FormatFloatDot2(PlayerInfo.Instance.gold) + "元", Text("MainPanel/Top/Diamond/TextDiamond"));
         Assert.Contains(ThinkingAnalyticsAPI.TrackedEvents, e => e.eventName == "show_ad" && (string)e.properties["type"] == "None");
-        Assert.True(Shown("PopupPanelContainer/GatherCropsSuccessPanel"));
+        Assert.Single(System.Text.RegularExpressions.Regex.Matches(Engine.Tree("PopupPanelContainer"), "GatherCropsSuccessPanel"));
         Assert.Matches("^2分5[89]秒可领取$", Text("MainPanel/Middle/onLineGift/timeLbl"));
     }
 
@@ -261,6 +261,7 @@ public class MainPanelTests
     public void DayRules()
     {
         GameRun.Start();
+        Assert.Equal(DateTime.Today, StaticFunction.Instance.ConvertIntToDateTime(PlayerPrefs.GetInt("lastResetProfitTaskTime")).Date);
         SetDay(DateTime.Today.AddSeconds(1), DateTime.Today);
         Assert.Equal(3, GameRun.User.profitGains);
         Assert.Equal("2", Text("MainPanel/Middle/ButtonBox/TextCount"));
