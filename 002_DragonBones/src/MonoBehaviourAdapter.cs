@@ -17,8 +17,9 @@ public class MonoBehaviourAdapter
         private Dictionary<string, IMethod> methods = new Dictionary<string, IMethod>();
         private bool isAwaked;
 
-        // The engine calls this inside AddComponent, before ILRuntimeClassBind sets ILInstance; that
-        // call does nothing and ILRuntimeClassBind calls it again once the instance is wired.
+        // The engine calls this and OnEnable inside AddComponent, before ILRuntimeClassBind sets
+        // ILInstance; those calls do nothing and ILRuntimeClassBind calls this again once the
+        // instance is wired, so an active object's OnEnable is sent from here that once.
         public void Awake()
         {
             if (ILInstance == null || isAwaked)
@@ -27,6 +28,10 @@ public class MonoBehaviourAdapter
             }
             isAwaked = true;
             CallMethod("Awake");
+            if (gameObject.activeInHierarchy)
+            {
+                OnEnable();
+            }
         }
 
         void Start()

@@ -164,7 +164,9 @@ public class HotUpdateTests
     public void CubeTurnsStopsHidesShowsAndIsDestroyedByThePanelButtons()
     {
         Start();
-        GameObject cube = Spawn("Prefabs/Test/Cube.prefab");
+        GameObject cube = null;
+        List<KeyValuePair<string, float>> log = Record(() => cube = Spawn("Prefabs/Test/Cube.prefab"));
+        Assert.Single(log, l => l.Key == "CubeController OnEnable!");
         GameObject panel = Spawn("Prefabs/Test/UIPanel.prefab");
         Engine.Step();
         Quaternion before = cube.transform.rotation;
