@@ -331,6 +331,7 @@ namespace GameServer
             }
             r.User.openId = openId;
             r.User.unionId = r.Str("unionId") ?? "";
+            r.User.imgUrl = Url + "/photo.png";
             return Obj("code", 200, "fullName", r.User.fullName, "openId", r.User.openId, "unionId", r.User.unionId, "imgUrl", r.User.imgUrl);
         }
 

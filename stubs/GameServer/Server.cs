@@ -105,11 +105,21 @@ namespace GameServer
             }
         }
 
+        // The WeChat profile photo a bind gives (UserInfo): a blank 1x1 PNG.
+        static readonly byte[] photo = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR4nGP4//8/AwAI/AL+p5qgoAAAAABJRU5ErkJggg==");
+
         void Handle(HttpListenerContext ctx)
         {
             int status = 200;
             string reply;
             string path = ctx.Request.Url.AbsolutePath;
+            if (path == "/photo.png")
+            {
+                ctx.Response.ContentType = "image/png";
+                ctx.Response.OutputStream.Write(photo, 0, photo.Length);
+                ctx.Response.Close();
+                return;
+            }
             try
             {
                 List<string> segments = new List<string>();

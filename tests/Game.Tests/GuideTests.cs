@@ -71,6 +71,7 @@ public class GuideTests
         Engine.Step();
         Assert.False(UIDataManager.Instance.isInNewbieGuide);
         Assert.Null(Engine.Find("NewbieGuidePanel"));
+        Assert.NotNull(Engine.Find("Photo/mask/ImagePhoto").GetComponent<UnityEngine.UI.Image>().sprite);
     }
 
     static int NewbieGuideStep()
