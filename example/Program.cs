@@ -26,7 +26,7 @@ static class Program
         reader.IsBackground = true;
         reader.Start();
 
-        Console.WriteLine("commands: click PATH | tree [PATH] | wait SECONDS | spawn ASSET_PATH | quit");
+        Console.WriteLine("commands: click PATH | tree [PATH] | drag PATH X1 Y1 X2 Y2 | pos PATH | wait SECONDS | spawn ASSET_PATH | quit");
         new GameObject("GameStart").AddComponent<GameStart>();
 
         Stopwatch clock = Stopwatch.StartNew();
@@ -63,6 +63,14 @@ static class Program
                     break;
                 case "wait":
                     waitUntil = now + double.Parse(arg, System.Globalization.CultureInfo.InvariantCulture);
+                    break;
+                case "drag":
+                    string[] words = arg.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+                    float[] points = Array.ConvertAll(words[1..], word => float.Parse(word, System.Globalization.CultureInfo.InvariantCulture));
+                    Engine.Drag(Engine.Find(words[0]), new Vector2(points[0], points[1]), new Vector2(points[2], points[3]));
+                    break;
+                case "pos":
+                    Console.WriteLine(Engine.Find(arg).transform.position);
                     break;
                 case "spawn":
                     UnityEngine.Object.Instantiate(Engine.LoadAsset(arg, typeof(GameObject)));
