@@ -222,7 +222,7 @@ public class onLineGift : MonoBehaviour, IMsgReceiver
         JsonData rewards = data["rewards"];//奖励列表
         string rewardsListStr = rewards.ToString();
         JsonData rewardsList = JsonMapper.ToObject(rewardsListStr);
-        // Only the first reward's value is kept for the award display.
+        // Only the first reward's value is kept.
         JsonData item = rewardsList[0];
         gold = float.Parse(item["value"].ToString());
         QMsgDispatcher.SendLogicMsg(QMsgSender.Instance, QMsgType.MainPanel_UpdateGold);
