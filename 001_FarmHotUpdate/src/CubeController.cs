@@ -65,8 +65,7 @@ namespace FarmHotUpdate
         }
         private void OnCubeDestroy(params object[] paramList)
         {
-            // Nothing in this class unregisters these handlers before or after the object is
-            // destroyed.
+            // OnDestroy unregisters the handlers.
             Destroy(this.gameObject);
         }
 
@@ -92,7 +91,11 @@ namespace FarmHotUpdate
         }
         void OnDestroy()
         {
-
+            QMsgDispatcher.UnRegisterLogicMsg(msgReceiver, HotUpdateQMsgType.HotUpdate_Cube_Show.ToString(), OnCubeShow);
+            QMsgDispatcher.UnRegisterLogicMsg(msgReceiver, HotUpdateQMsgType.HotUpdate_Cube_Hide.ToString(), OnCubeHide);
+            QMsgDispatcher.UnRegisterLogicMsg(msgReceiver, HotUpdateQMsgType.HotUpdate_Cube_Rotate.ToString(), OnCubeRotate);
+            QMsgDispatcher.UnRegisterLogicMsg(msgReceiver, HotUpdateQMsgType.HotUpdate_Cube_Stop.ToString(), OnCubeStop);
+            QMsgDispatcher.UnRegisterLogicMsg(msgReceiver, HotUpdateQMsgType.HotUpdate_Cube_Destory.ToString(), OnCubeDestroy);
             Debug.LogError("CubeController OnDestroy!");
         }
     }

@@ -117,7 +117,8 @@ namespace UnityEngine
 
         public void SetActive(bool value)
         {
-            if (activeSelfField == value || isDestroyed) return;
+            if (isDestroyed) throw new MissingReferenceException("SetActive on a destroyed GameObject");
+            if (activeSelfField == value) return;
             activeSelfField = value;
             Engine.Reconcile(this);
         }

@@ -188,6 +188,8 @@ public class HotUpdateTests
         Engine.Click(panel.name + "/ButtonDestory");
         Engine.Step();
         Assert.True(cube == null);
+        log = Record(() => Engine.Click(panel.name + "/ButtonShow"));
+        Assert.Empty(log);
     }
 
     [Fact]
