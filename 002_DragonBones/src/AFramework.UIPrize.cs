@@ -75,6 +75,7 @@ public class UIPrize : MonoBehaviour,IMsgReceiver
     public Transform logContent;     //记录content
 
     bool isPlaying;             //是否正在抽奖
+    bool isWaitingVideo;        //是否在等本面板的视频
 
     Sequence sequence;
 
@@ -85,8 +86,7 @@ public class UIPrize : MonoBehaviour,IMsgReceiver
         QMsgDispatcher.RegisterLogicMsg(this, QMsgType.prizewinning, startDraw);
         QMsgDispatcher.RegisterLogicMsg(this, QMsgType.prizeInfo_gain, prizeInfo_gain);
         QMsgDispatcher.RegisterLogicMsg(this, QMsgType.prizeInfo_list, prizeInfo_list);
-        // Any rewarded video close while this is alive triggers a draw, including videos started
-        // elsewhere.
+        // Only the video this panel asked for triggers a draw.
         QMsgDispatcher.RegisterLogicMsg(this, QMsgType.RewardedVideoClosed, videoOver);
     }
 
@@ -221,6 +221,7 @@ public class UIPrize : MonoBehaviour,IMsgReceiver
 
             BIManager.Instance.Track(BIEventName.lottery_ad.ToString(), dict);
             // The draw starts from the RewardedVideoClosed message, not from this call.
+            isWaitingVideo = true;
             AnyThinkManager.Instance.ShowRewardedVideo("None");
         }
         else
@@ -231,17 +232,26 @@ public class UIPrize : MonoBehaviour,IMsgReceiver
 
     private void videoOver(params object[] paramList)
     {  
+        if (!isWaitingVideo)
+        {
+            return;
+        }
+        isWaitingVideo = false;
         onDraw();
     }
 
     private void onDraw()
     {
+        // Locked until the server's reply, so a second tap sends no second draw.
+        isPlaying = true;
         HttpManager.Instance.RequestLotteryResult();
     }
 
     private void startDraw(params object[] paramList)
     {
         JsonData jsonData = (JsonData)paramList[0];
+        // A refused or unknown draw leaves the wheel usable; a matched prize locks it while it spins.
+        isPlaying = false;
         if (int.Parse(jsonData["code"].ToString()) == 200)
         {
             for (int i = 0; i < prizeList.Count; i++)

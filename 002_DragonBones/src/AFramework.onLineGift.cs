@@ -91,9 +91,8 @@ public class onLineGift : MonoBehaviour, IMsgReceiver
         }
 
         this.gameObject.SetActive(false);
-        // A count of zero still passes this test, so the box shows and counts down even with no
-        // claims left.
-        if (int.Parse(onLineInfo["times"]) >= 0)
+        // With no claims left the box stays hidden, as after the last claim.
+        if (int.Parse(onLineInfo["times"]) > 0)
         {
             this.gameObject.SetActive(true);
             Invoke("runTime", 1);
@@ -154,6 +153,11 @@ public class onLineGift : MonoBehaviour, IMsgReceiver
 
     public void onBtn()
     {
+        // A claim already sent waits for its reply.
+        if (clickBox)
+        {
+            return;
+        }
         if (int.Parse(onLineInfo["time"]) <= 0)
         {
             getGift();

@@ -72,7 +72,7 @@ public class DailyRewardPanelController : MonoBehaviour
         expBarMask.rectTransform.sizeDelta = new Vector2(expBarValue, 42);
 
         textLevel.text = "LV." + PlayerInfo.Instance.playerLevel;
-        textExpProgress.text = StaticFunction.Instance.FormatFloatDot2((haveExp * 100 / needExp)) + "%";
+        textExpProgress.text = StaticFunction.Instance.FormatFloatDot2((haveExp * 100f / needExp)) + "%";
 
         List<int> requestTaskType = new List<int>();
         requestTaskType.Add((int)TaskType.Daily_Reward_Task);

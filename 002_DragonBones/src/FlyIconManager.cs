@@ -82,7 +82,7 @@ public class FlyIconManager : MonoBehaviour
         float randomRange = UnityEngine.Random.Range(-range, range);
         // The curve's middle point sits (1 + range) / 2 of the way along x, and halfway along y.
         // With range 0.9 it is at 95% of x; with -0.9 it is at 5%.
-        waypoints[1] = new Vector3(this.transform.position.x + (endPosition.x - this.transform.position.x) * (1 +  range) / 2, (endPosition.y + this.transform.position.y) / 2, 0);
+        waypoints[1] = new Vector3(this.transform.localPosition.x + (endPosition.x - this.transform.localPosition.x) * (1 +  range) / 2, (endPosition.y + this.transform.localPosition.y) / 2, 0);
         waypoints[2] = new Vector3(endPosition.x, endPosition.y, 0);
 
         // The icon returns to the pool only when the path completes, so a killed tween leaves it

@@ -16,6 +16,12 @@ public class FlyTextController : MonoBehaviour
         text1 = this.transform.GetChildByName("FlyText1").GetComponent<TextMeshProUGUI>();
     }
 
+    // A text taken from the pool again grows from the start.
+    void OnEnable()
+    {
+        frameCount = 0;
+    }
+
     /// <summary>
     /// Both text layers get the same string and colour.
     /// </summary>
@@ -38,11 +44,12 @@ public class FlyTextController : MonoBehaviour
         }
         else {
             (transform as RectTransform).anchoredPosition += new Vector2(0, 1.0f);
-            // Starting from alpha 1, the text takes about 100 frames to fade before it returns to
-            // the pool. Only the main text's alpha is checked.
+            // Starting from alpha 1, both layers take about 100 frames to fade before the text
+            // returns to the pool. Only the main text's alpha is checked.
             if (text.color.a > 0)
             {
                 text.color = new Color(text.color.r, text.color.g, text.color.b, text.color.a - 0.01f);
+                text1.color = new Color(text1.color.r, text1.color.g, text1.color.b, text.color.a);
             }
             else {
                 PoolManager.Instance.ReturnObject(gameObject);

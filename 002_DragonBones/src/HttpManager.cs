@@ -606,6 +606,9 @@ public class HttpManager : MonoBehaviour,IMsgSender
     private void RequestLotteryResultFailed(int code, string error, string url, JsonData data)
     {
         Debug.Log("RequestLotteryResultFailed");
+        JsonData json = new JsonData();
+        json["code"] = code;
+        this.SendLogicMsg(QMsgType.prizewinning, json);
     }
 
     // 抽奖记录

@@ -63,6 +63,8 @@ public class MainPanelController : BasePanelController,QFramework.IMsgReceiver
 
     bool isReduceVitality; //是否在状态改变体力
 
+    vp_Timer.Handle videoTimer = new vp_Timer.Handle(); //提现任务轮询
+
     void Awake()
     {
         Instance = this;
@@ -127,14 +129,13 @@ public class MainPanelController : BasePanelController,QFramework.IMsgReceiver
     {
         List<int> taskIds = new List<int>() { 37,17 };
         HttpManager.Instance.RequestTaskDetail(0, 20, taskIds, false, setVideoNum);
-        vp_Timer.Handle timer = new vp_Timer.Handle();
-        // The task detail is polled again every 20 s for as long as this object runs the timer.
-        // The handle is cancelled before the next call schedules a new one.
+        // The task detail is polled again every 20 s while the panel is enabled. One handle holds
+        // the poll, so a new call replaces a pending one and OnDisable stops it.
         vp_Timer.In(20, () =>
         {
-            timer.Cancel();
+            videoTimer.Cancel();
             getVideo();
-        }, timer);
+        }, videoTimer);
     }
     
     // 红包
@@ -261,6 +262,7 @@ public class MainPanelController : BasePanelController,QFramework.IMsgReceiver
             topPanel.GetChildByName("Photo").GetChildByName("mask")
                 .GetChildByName("ImagePhoto").GetComponent<Image>().sprite = createdSprite;
         }
+        wr.Dispose();
     }
     
     
@@ -317,16 +319,17 @@ public class MainPanelController : BasePanelController,QFramework.IMsgReceiver
             if (appointTime.Date == System.DateTime.Now.Date)
             {
                 var start = System.DateTime.Parse(currentTime);
-                // The countdown runs to 23:59:00 on the day it was booked. Booking at 23:00:00
-                // gives 3540 s.
+                // The countdown runs from now to 23:59:00 on the day it was booked. At 23:00:00
+                // it gives 3540 s.
                 var end = new System.DateTime(start.Year, start.Month, start.Day, 23, 59, 00);
-                var haveTime = end - start;
+                var haveTime = end - System.DateTime.Now;
                 subscribeTime = (int)haveTime.TotalSeconds;
                 // Two seconds or less counts as already due. This saves starting the timer for a
                 // countdown that would end at once.
                 if (subscribeTime > 2)
                 {
                     PlayerInfo.Instance.isGetSubscribe = false;
+                    CancelInvoke("runTime");
                     runTime();
                 }
                 else
@@ -739,16 +742,12 @@ public class MainPanelController : BasePanelController,QFramework.IMsgReceiver
     void setVideoNum(string jsonStr)
     {
         JsonData dic = JsonMapper.ToObject(jsonStr);
-        // The per-task info is rebuilt on each poll. The task list is fetched once and then
-        // reused, since it is only filled while it is empty.
-        withdrawTaskInfo.Clear();
+        // Each poll replaces the info of the tasks it brings; the stage tasks' info and the task
+        // list are fetched once and then reused, since they are only filled while the list is empty.
         for (int i = 0; i < dic["data"].Count; i++)
         {
             string taskId = dic["data"][i]["taskId"].ToString();
-            if (!withdrawTaskInfo.ContainsKey(taskId))
-            {
-                withdrawTaskInfo.Add(taskId, dic["data"][i]);
-            }
+            withdrawTaskInfo[taskId] = dic["data"][i];
         }
         if (withdrawTaskList.Count > 0)
         {
@@ -841,6 +840,11 @@ public class MainPanelController : BasePanelController,QFramework.IMsgReceiver
             value2 = withdrawTask["3"];
             list = getArr(value2, '-');
             info = getNowTask(list);
+            if (info == null)
+            {
+                CashProgress.gameObject.SetActive(false);
+                return;
+            }
             taskCfgInfo = withdrawTaskList[info["taskId"].ToString()];
             if (int.Parse(info["gain"].ToString()) == 0)
             {
@@ -873,6 +877,11 @@ public class MainPanelController : BasePanelController,QFramework.IMsgReceiver
                 value2 = withdrawTask["5"];
                 list = getArr(value2, '-');
                 info = getNowTask(list);
+                if (info == null)
+                {
+                    CashProgress.gameObject.SetActive(false);
+                    return;
+                }
                 taskCfgInfo = withdrawTaskList[info["taskId"].ToString()];
                 // A hidden task in the last stage hides the progress bar even when its reward is
                 // unclaimed.
@@ -1025,6 +1034,7 @@ public class MainPanelController : BasePanelController,QFramework.IMsgReceiver
         //取消监听
         QFramework.QMsgDispatcher.UnRegisterLogicMsg(this, QMsgType.RequestAddVitalitySuccess, OnAddVitalitySuccess);
         QFramework.QMsgDispatcher.UnRegisterLogicMsg(this, QMsgType.RewardedVideoClosed, OnRewardedVideoClosed);
+        videoTimer.Cancel();
         Hide();
     }
 

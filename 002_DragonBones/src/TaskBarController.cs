@@ -86,7 +86,8 @@ public class TaskBarController : MonoBehaviour
 
     void OnOpenTaskBar(params object[] paramList)
     {
-        content.gameObject.SetActive(true);
+        // With every reward collected there is no task to show or go to.
+        content.gameObject.SetActive(selectedTaskInfo != null);
     }
 
     void OnCloseTaskBar(params object[] paramList)
@@ -171,7 +172,7 @@ public class TaskBarController : MonoBehaviour
         }
 
         // When every task is collected only the content is hidden; the root object stays active so
-        // Farm_Open_TaskBar can show it again later.
+        // a later refresh that finds a task shows it again.
         if (selectedTaskInfo == null)
         {
             content.gameObject.SetActive(false);
@@ -179,6 +180,7 @@ public class TaskBarController : MonoBehaviour
         }
 
         gameObject.SetActive(true);
+        content.gameObject.SetActive(true);
 
         // A finished but uncollected task swaps the item icon for the gift package and shows the
         // pointing hand, and Go then opens the task panel to collect it.
@@ -217,8 +219,8 @@ public class TaskBarController : MonoBehaviour
     }
 
     /// <summary>
-    /// Assumes Refresh found a task; selectedTaskInfo is null once all rewards are collected, so
-    /// the button must not be reachable then.
+    /// Reachable only while Refresh has found a task: with all rewards collected the content that
+    /// holds the button stays hidden.
     /// </summary>
     void OnButtonGoClick()
     {

@@ -145,6 +145,10 @@ public class WatchVideoGetRewardPanelController : MonoBehaviour
 
 				break;
 			case WatchVideoGetRewardType.UnlockFarmLand:
+				if (rewardedVideoType != ShowRewardedVideoType.Unlock_FarmLand.ToString())
+				{
+					break;
+				}
 
 				int lockFarmLadSerialID = -1;
 				for (int i = 3; i < 9; i++)

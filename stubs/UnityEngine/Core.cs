@@ -197,6 +197,8 @@ namespace UnityEngine
 
         public void Invoke(string methodName, float time) { Engine.AddInvoke(this, methodName, time, -1); }
 
+        public void CancelInvoke(string methodName) { Engine.CancelInvoke(this, methodName); }
+
         public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine); }
     }
 

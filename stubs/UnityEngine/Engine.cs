@@ -514,6 +514,11 @@ namespace UnityEngine
             invokes.Add(new InvokeEntry { target = mb, method = method, due = Time.now + Math.Max(0, time), repeat = repeat });
         }
 
+        internal static void CancelInvoke(MonoBehaviour mb, string method)
+        {
+            invokes.RemoveAll(e => ReferenceEquals(e.target, mb) && e.method == method);
+        }
+
         static void RunInvokes()
         {
             List<InvokeEntry> due = invokes.FindAll(e => e.due <= Time.now + Epsilon);

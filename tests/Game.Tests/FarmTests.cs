@@ -99,6 +99,28 @@ public class FarmTests
         Engine.Advance(2);
         Assert.Equal("+" + gain, Text("FlyIconContainer/FlyText"));
         Assert.Null(Engine.Find("FlyIconContainer/FlyIcon"));
+
+        // Both layers fade together; the pooled text grows again when it is shown next.
+        GameObject fly = Engine.Find("FlyIconContainer/FlyText");
+        Engine.Advance(3);
+        float alpha = fly.GetComponent<TMPro.TMP_Text>().color.a;
+        Assert.InRange(alpha, 0.01f, 0.99f);
+        Assert.Equal(alpha, Engine.Find("FlyText/FlyText1").GetComponent<TMPro.TMP_Text>().color.a);
+        Engine.Advance(10);
+        Assert.False(fly.activeSelf);
+        Plant("FarmLand0");
+        Engine.Click("AccelerateCropsPanel/Content/ButtonAccelerate");
+        Engine.Click("PlantCropsPanel/Content/ButtonClose");
+        Engine.Settle();
+        Engine.Click("FarmLand0");
+        Engine.Step();
+        Engine.Click("GatherCropsPanel/Content/ButtonGet");
+        Engine.Settle();
+        Engine.Click("GatherCropsSuccessPanel/Content/ButtonClose");
+        Engine.Advance(2);
+        Assert.True(fly.activeSelf);
+        Assert.True(fly.transform.localScale.x > 1);
+        Assert.Equal(1, fly.GetComponent<TMPro.TMP_Text>().color.a);
     }
 
     [Fact]

@@ -1,4 +1,7 @@
+using System;
 using System.Collections.Generic;
+using System.Security.Cryptography;
+using System.Security.Cryptography.X509Certificates;
 using LitJson;
 using UnityEngine;
 using Xunit;
@@ -79,6 +82,29 @@ public class LoginTests
         CertificateProbe check = new CertificateProbe();
         Assert.False(check.Check(new byte[0]));
         Assert.False(check.Check(new byte[] { 1, 2, 3 }));
+    }
+
+    [Fact]
+    public void PinnedKeyCheckAcceptsOnlyTheCertificateThatCarriesThePinnedKey()
+    {
+        Type type = typeof(HttpManager).Assembly.GetType("AcceptAllCertificatesSignedWithASpecificPublicKey");
+        object check = Activator.CreateInstance(type, true);
+        System.Reflection.MethodInfo validate = type.GetMethod("ValidateCertificate", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+        string pinned = (string)type.GetField("PUB_KEY", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null);
+
+        using (RSA caKey = RSA.Create(2048))
+        {
+            CertificateRequest caRequest = new CertificateRequest("CN=farm-ca", caKey, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
+            caRequest.CertificateExtensions.Add(new X509BasicConstraintsExtension(true, false, 0, true));
+            using (X509Certificate2 ca = caRequest.CreateSelfSigned(DateTimeOffset.Now.AddDays(-1), DateTimeOffset.Now.AddDays(1)))
+            {
+                PublicKey key = PublicKey.CreateFromSubjectPublicKeyInfo(Convert.FromBase64String(pinned), out _);
+                CertificateRequest request = new CertificateRequest(new X500DistinguishedName("CN=farm"), key, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
+                X509Certificate2 server = request.Create(ca, DateTimeOffset.Now.AddDays(-1), DateTimeOffset.Now.AddDays(1), new byte[] { 1, 2, 3, 4 });
+                Assert.True((bool)validate.Invoke(check, new object[] { server.RawData }));
+                Assert.False((bool)validate.Invoke(check, new object[] { ca.RawData }));
+            }
+        }
     }
 
     class CertificateProbe : BypassCertificate

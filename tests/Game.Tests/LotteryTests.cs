@@ -43,6 +43,7 @@ public class LotteryTests
 
         GameServer.User user = GameRun.User;
         double income = user.income;
+        Engine.Click("UIPrize/btn0");
         Spin("btn0");
 
         GameServer.Record record = Assert.Single(user.prizes);

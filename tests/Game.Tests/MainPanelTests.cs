@@ -38,6 +38,13 @@ public class MainPanelTests
         Engine.Settle();
         Assert.Equal(29, GameRun.User.vitality);
         AssertFightSceneLoaded();
+
+        System.IO.StringWriter log = new System.IO.StringWriter();
+        GameRun.Server.Log = log;
+        Engine.Advance(25);
+        Engine.Settle();
+        GameRun.Server.Log = null;
+        Assert.DoesNotContain("task/detail", log.ToString());
     }
 
     [Fact]
@@ -138,12 +145,13 @@ public class MainPanelTests
     public void RedPacketCountsDownToTheEndOfTheBookingDayAndHidesWhenAllIsClaimed()
     {
         GameRun.Start();
-        PlayerPrefs.SetString("appointTime", DateTime.Today.AddHours(23).ToString("yyyy-MM-dd HH:mm:ss"));
+        PlayerPrefs.SetString("appointTime", DateTime.Today.ToString("yyyy-MM-dd HH:mm:ss"));
         GameRun.Start(keepDevice: true);
-        string first = Text("MainPanel/Middle/ButtonRedPacket/txt");
-        Assert.Matches("^00:58:5[89]后提现$", first);
+        double left = (DateTime.Today.AddHours(23).AddMinutes(59) - DateTime.Now).TotalSeconds;
+        TimeSpan first = TimeSpan.Parse(Text("MainPanel/Middle/ButtonRedPacket/txt").Replace("后提现", ""));
+        Assert.InRange(first.TotalSeconds, left - 3, left);
         Engine.Advance(1);
-        Assert.Equal(first == "00:58:59后提现" ? "00:58:58后提现" : "00:58:57后提现", Text("MainPanel/Middle/ButtonRedPacket/txt"));
+        Assert.Equal((first - TimeSpan.FromSeconds(1)).ToString() + "后提现", Text("MainPanel/Middle/ButtonRedPacket/txt"));
 
         foreach (GameServer.UserTask task in GameRun.User.tasks.Values)
         {
@@ -182,6 +190,25 @@ public class MainPanelTests
         Engine.Settle();
         Assert.Equal("再闯关3次又可提现啦", Text("MainPanel/Middle/CashProgress/TextTaskDes"));
         Assert.Equal("0.5元", Text("MainPanel/Middle/CashProgress/ImageLeftRedEnvelope/TextLeftCash"));
+
+        // A stage claimed on an earlier day has no task to show.
+        GameServer.UserTask stage = GameRun.User.tasks[12061];
+        stage.finish = stage.gain = true;
+        stage.time = DateTime.Now.AddDays(-1);
+        Engine.Advance(20);
+        Engine.Settle();
+        Assert.False(Shown("MainPanel/Middle/CashProgress"));
+
+        stage.time = DateTime.Now;
+        Engine.Advance(20);
+        Engine.Settle();
+        Assert.Equal("再观看7次视频又可提现啦", Text("MainPanel/Middle/CashProgress/TextTaskDes"));
+        GameServer.UserTask last = GameRun.User.tasks[12062];
+        last.finish = last.gain = true;
+        last.time = DateTime.Now.AddDays(-1);
+        Engine.Advance(20);
+        Engine.Settle();
+        Assert.False(Shown("MainPanel/Middle/CashProgress"));
     }
 
     [Fact]
@@ -231,6 +258,7 @@ public class MainPanelTests
         Assert.Equal("可领取", Text("MainPanel/Middle/onLineGift/timeLbl"));
         double income = user.income;
         Engine.Click("MainPanel/Middle/onLineGift");
+        Engine.Click("MainPanel/Middle/onLineGift");
         Engine.Settle();
         Assert.Equal(5, user.PropCount(6));
         Assert.Equal(income + 100, user.income);
@@ -239,6 +267,13 @@ public class MainPanelTests
         Assert.Contains(ThinkingAnalyticsAPI.TrackedEvents, e => e.eventName == "show_ad" && (string)e.properties["type"] == "None");
         Assert.Single(System.Text.RegularExpressions.Regex.Matches(Engine.Tree("PopupPanelContainer"), "GatherCropsSuccessPanel"));
         Assert.Matches("^2分5[89]秒可领取$", Text("MainPanel/Middle/onLineGift/timeLbl"));
+
+        // With no box left the gift stays hidden.
+        user.props[6].num = 0;
+        PlayerPrefs.DeleteKey("onlineBoxInfo");
+        GameRun.Start(keepDevice: true);
+        Engine.Settle();
+        Assert.False(Shown("MainPanel/Middle/onLineGift"));
     }
 
     static void SetDay(DateTime profitReset, DateTime day)
