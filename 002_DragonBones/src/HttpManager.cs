@@ -39,10 +39,10 @@ public class HttpManager : MonoBehaviour,IMsgSender
             }
         }
 
-        int device = PlayerInfo.Instance.LoadSecretDeviceID();
-        if (device > 0)
+        int secretDeviceID = PlayerInfo.Instance.LoadSecretDeviceID();
+        if (secretDeviceID > 0)
         {
-            deviceID = deviceID+"0"+device;
+            deviceID = deviceID+"0"+secretDeviceID;
         }
 
         Debug.Log("deviceID"+ deviceID);
@@ -290,8 +290,7 @@ public class HttpManager : MonoBehaviour,IMsgSender
         {
             PlayerInfo.Instance.playerLevel = (int)json["data"]["level"];
         }
-        int currentTime = StaticFunction.Instance.ConvertDateTimeToInt(System.DateTime.Now);
-        PlayerInfo.Instance.lastAddVitlityTime = currentTime;
+        PlayerInfo.Instance.lastAddVitlityTime = StaticFunction.Instance.ConvertDateTimeToInt(System.DateTime.Now);
         this.SendLogicMsg(QMsgType.RefreshVitality);
         this.SendLogicMsg(QMsgType.RefreshMoney);
         RequestGameConfig();
@@ -733,9 +732,6 @@ public class HttpManager : MonoBehaviour,IMsgSender
             Debug.LogError("RedEnvelopeGainRewardInfo ID:" + rewardInfo.rewardID + " Num:" + rewardInfo.rewardNum);
             if (i == 0)
             {
-                RewardInfo vitlityReward = new RewardInfo();
-                vitlityReward.rewardID = 2;
-                vitlityReward.rewardNum = rewardInfo.rewardNum;
                 MainUIManager.Instance.ShowGatherCropsSuccessPanel(rewardInfo);
                 PlayerInfo.Instance.setGold(rewardInfo.rewardNum);
             }
@@ -772,9 +768,6 @@ public class HttpManager : MonoBehaviour,IMsgSender
             Debug.LogError("RedEnvelopeGainRewardInfo ID:" + rewardInfo.rewardID + " Num:" + rewardInfo.rewardNum);
             if (i == 0)
             {
-                RewardInfo vitlityReward = new RewardInfo();
-                vitlityReward.rewardID = 2;
-                vitlityReward.rewardNum = rewardInfo.rewardNum;
                 MainUIManager.Instance.ShowGatherCropsSuccessPanel(rewardInfo);
                 PlayerInfo.Instance.setGold(rewardInfo.rewardNum);
             }
@@ -1197,7 +1190,7 @@ public class HttpManager : MonoBehaviour,IMsgSender
     }
 
     //任务列表
-    public void RequestTaskList(int pageNo, int pageSize, List<int> typeids, bool b = true, UnityAction<string> callback = null)
+    public void RequestTaskList(int pageNo, int pageSize, List<int> typeids, bool showWaiting = true, UnityAction<string> callback = null)
     {
         JsonData data = new JsonData();
         data["pageNo"] = pageNo;
@@ -1208,7 +1201,7 @@ public class HttpManager : MonoBehaviour,IMsgSender
         }
         string url = HttpURLManager.Instance.GetHttpURL("task_list");
         Debug.Log("url:" + url);
-        HttpDriver.Instance.JsonDataRequest(HttpRequestType.Post, url, RequestTaskListSuccess, RequestTaskListFailed, data, b, callback);
+        HttpDriver.Instance.JsonDataRequest(HttpRequestType.Post, url, RequestTaskListSuccess, RequestTaskListFailed, data, showWaiting, callback);
     }
 
     private void RequestTaskListSuccess(string jsonStr)
@@ -1236,8 +1229,8 @@ public class HttpManager : MonoBehaviour,IMsgSender
                 taskBaseInfo.taskRewardItemID = (int)rewards[j]["id"];
                 taskBaseInfo.taskRewardItemCount = float.Parse(rewards[j]["value"].ToString());
             }
-            string[] tempT = dataList[i]["script"].ToString().Split(':');
-            string needNum = tempT[tempT.Length-1];
+            string[] scriptParts = dataList[i]["script"].ToString().Split(':');
+            string needNum = scriptParts[scriptParts.Length-1];
             taskBaseInfo.taskNeedItemCount = int.Parse(needNum.Substring(0,needNum.Length-1)) ;
             if (!DataManager.Instance.taskBaseInfoDic.ContainsKey(taskBaseInfo.taskID))
             {
@@ -1264,7 +1257,7 @@ public class HttpManager : MonoBehaviour,IMsgSender
     }
 
     //任务完成详情
-    public void RequestTaskDetail(int pageNo, int pageSize, List<int> typeids, bool b = true, UnityAction<string> callback = null)
+    public void RequestTaskDetail(int pageNo, int pageSize, List<int> typeids, bool showWaiting = true, UnityAction<string> callback = null)
     {
         JsonData data = new JsonData();
         data["pageNo"] = pageNo;
@@ -1272,7 +1265,7 @@ public class HttpManager : MonoBehaviour,IMsgSender
         data["typeids"] = StaticFunction.Instance.GetJsonDataArrayFromList(typeids);
         string url = HttpURLManager.Instance.GetHttpURL("task_detail");
         Debug.Log("url:" + url);
-        HttpDriver.Instance.JsonDataRequest(HttpRequestType.Post, url, RequestTaskDetailSuccess, RequestTaskDetailFailed, data,b,callback);
+        HttpDriver.Instance.JsonDataRequest(HttpRequestType.Post, url, RequestTaskDetailSuccess, RequestTaskDetailFailed, data,showWaiting,callback);
     }
 
     private void RequestTaskDetailSuccess(string jsonStr)
@@ -1304,8 +1297,7 @@ public class HttpManager : MonoBehaviour,IMsgSender
             {
                 taskInfo.isTaskFinished = true;
             }
-            bool isHidden = (bool)dataList[i]["hidden"];
-            taskInfo.isHidden = isHidden;
+            taskInfo.isHidden = (bool)dataList[i]["hidden"];
         }
         QMsgSender.Instance.SendLogicMsg(QMsgType.RequestTaskDetailSuccess);
     }
@@ -1339,12 +1331,12 @@ public class HttpManager : MonoBehaviour,IMsgSender
             return;
         }
 
-        JsonData dataList = json["data"];
-        int taskID = (int)dataList["taskId"];
+        JsonData taskData = json["data"];
+        int taskID = (int)taskData["taskId"];
         TaskInfo taskInfo = DataManager.Instance.taskInfoDic[taskID];
-        taskInfo.taskCurrentItemCount = (int)dataList["finishNum"];
-        taskInfo.id = (int)dataList["id"];
-        if ((int)dataList["gain"] == 0)
+        taskInfo.taskCurrentItemCount = (int)taskData["finishNum"];
+        taskInfo.id = (int)taskData["id"];
+        if ((int)taskData["gain"] == 0)
         {
             taskInfo.isTaskRewardGeted = false;
         }
@@ -1352,7 +1344,7 @@ public class HttpManager : MonoBehaviour,IMsgSender
         {
             taskInfo.isTaskRewardGeted = true;
         }
-        if ((int)dataList["finish"] == 0)
+        if ((int)taskData["finish"] == 0)
         {
             taskInfo.isTaskFinished = false;
         }
@@ -1360,7 +1352,7 @@ public class HttpManager : MonoBehaviour,IMsgSender
         {
             taskInfo.isTaskFinished = true;
         }
-        JsonData rewards = JsonMapper.ToObject(dataList["rewards"].ToString());
+        JsonData rewards = JsonMapper.ToObject(taskData["rewards"].ToString());
         RewardInfo rewardInfo = new RewardInfo();
         rewardInfo.rewardID = (int)rewards[0]["id"];
         rewardInfo.rewardNum = float.Parse(rewards[0]["value"].ToString());
@@ -1382,15 +1374,15 @@ public class HttpManager : MonoBehaviour,IMsgSender
                 MainUIManager.Instance.ShowGatherCropsSuccessPanel(rewardInfo);
                 if (rewardInfo.rewardID == 1)
                 {
-                    int playerMAXVitlity = DataManager.Instance.GetExpByLevel(PlayerInfo.Instance.playerLevel);
-                    if (PlayerInfo.Instance.GetPropCount(1) + (int)rewardInfo.rewardNum >= playerMAXVitlity)
+                    int expNeedForUpLevel = DataManager.Instance.GetExpByLevel(PlayerInfo.Instance.playerLevel);
+                    if (PlayerInfo.Instance.GetPropCount(1) + (int)rewardInfo.rewardNum >= expNeedForUpLevel)
                     {
                         PlayerInfo.Instance.playerLevel += 1;
                         if (PlayerInfo.Instance.playerLevel == 6 || PlayerInfo.Instance.playerLevel == 9 || PlayerInfo.Instance.playerLevel == 12)
                         {
                             QMsgSender.Instance.SendLogicMsg(QMsgType.Farm__UpLevel_Unlock_FarmLand, PlayerInfo.Instance.playerLevel);
                         }
-                        Instance.RequestCostProp(1, playerMAXVitlity, -1, -1, -1, null, 1);
+                        Instance.RequestCostProp(1, expNeedForUpLevel, -1, -1, -1, null, 1);
                     }
                     else
                     {
@@ -1399,7 +1391,7 @@ public class HttpManager : MonoBehaviour,IMsgSender
                 }
                 else
                 {
-                    if (rewardInfo.rewardID == 2)
+                    if (rewardInfo.rewardID == PlayerAttribute.Gold)
                     {
                         PlayerInfo.Instance.setGold(rewardInfo.rewardNum);
                         QMsgSender.Instance.SendLogicMsg(QMsgType.RefreshMoney);
