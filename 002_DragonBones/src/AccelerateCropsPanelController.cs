@@ -74,9 +74,9 @@ public class AccelerateCropsPanelController : MonoBehaviour
 
                     QMsgDispatcher.SendLogicMsg(QMsgSender.Instance, QMsgType.Farm_Reset_FarmLand_Crops_Animation);
 
-                    string jsonData = JsonMapper.ToJson(farmLandInfo);
+                    string remarkJson = JsonMapper.ToJson(farmLandInfo);
 
-                    HttpManager.Instance.RequestAddProp(230 + farmLandInfo.farmlandIndex, 0, -1, -1, -1, null, jsonData);
+                    HttpManager.Instance.RequestAddProp(230 + farmLandInfo.farmlandIndex, 0, -1, -1, -1, null, remarkJson);
                     HttpManager.Instance.RequestCostProp(200, 20);
 
                     int newDiamondCount = PlayerInfo.Instance.GetPropCount(200) - 20;
@@ -108,9 +108,9 @@ public class AccelerateCropsPanelController : MonoBehaviour
         {
             Vector3 farmLandPos = FarmLandManager.Instance.farmLandList[FarmLandManager.Instance.accelerateFarmLandIndex].transform.position;
 
-            Vector2 recoveryUIPos = WorldToUIPosition(farmLandPos);
+            Vector2 farmLandUIPos = WorldToUIPosition(farmLandPos);
 
-            (content as RectTransform).anchoredPosition = recoveryUIPos + new Vector2(100, 200);
+            (content as RectTransform).anchoredPosition = farmLandUIPos + new Vector2(100, 200);
         }
     }
 
@@ -139,9 +139,9 @@ public class AccelerateCropsPanelController : MonoBehaviour
 
                 int nowTime = StaticFunction.Instance.ConvertDateTimeToInt(System.DateTime.Now);
 
-                int cropEscapeTime = nowTime - farmLandInfo.cropPlantTime;
+                int cropGrowupTime = nowTime - farmLandInfo.cropPlantTime;
 
-                int remainTime = cropInfo.matureTime - cropEscapeTime;
+                int remainTime = cropInfo.matureTime - cropGrowupTime;
 
                 textRemainTime.text = StaticFunction.Instance.GetRemainTimeString2(remainTime);
             }

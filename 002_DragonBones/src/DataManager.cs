@@ -42,9 +42,9 @@ public class BigStageInfo
     /// <summary>
     /// Index is 1-based, so 0 or anything above 7 throws ArgumentOutOfRangeException.
     /// </summary>
-    public void UnlockLittleStage (int listtleStageIndex)
+    public void UnlockLittleStage (int littleStageIndex)
     {
-        littleStageList[listtleStageIndex - 1].isUnlock = true;
+        littleStageList[littleStageIndex - 1].isUnlock = true;
     }
 
     public LittleStageInfo GetLittleStage (int littleStageIndex)
@@ -62,7 +62,7 @@ public class DataManager
     public string appVersion = "1.0.0";
     public int currentUnLockStageIndex = 1;
     public int lastFinishStageIndex;
-    public int maxStageCount = 105;
+    public int maxStageCount = MAX_STAGE_INDEX;
     public bool allStageClear;
     public List<BigStageInfo> bigStageList;
     public List<StageMissionCompleteInfo> stageMissionCompleteInfoList;
@@ -408,8 +408,7 @@ public class DataManager
 
     void LoadQuestionInfo ()
     {
-        List<QuestionInfo> infoList = JsonMapper.ToObject<List<QuestionInfo>>(XAssetResourceManager.Instance.GetTextAsset(questionJsonDir).text);
-        questionInfoList = infoList;
+        questionInfoList = JsonMapper.ToObject<List<QuestionInfo>>(XAssetResourceManager.Instance.GetTextAsset(questionJsonDir).text);
     }
 
     void LoadStageProcessInfo()

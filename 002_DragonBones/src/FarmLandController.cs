@@ -334,9 +334,9 @@ public class FarmLandController : MonoBehaviour, IPointerClickHandler, IPointerD
                 // Plots form rows of three by index % 3. An empty middle plot sleeps only when the
                 // plot to its right is planted. This reads index + 1, so the list must reach that
                 // far.
-                FarmLandInfo neightbourCropInfo = FarmLandManager.Instance.farmLandInfoList[farmLandInfo.farmlandIndex + 1];
+                FarmLandInfo neighbourFarmLandInfo = FarmLandManager.Instance.farmLandInfoList[farmLandInfo.farmlandIndex + 1];
                 
-                if (neightbourCropInfo.cropState != CropState.None)
+                if (neighbourFarmLandInfo.cropState != CropState.None)
                 {
                     armatureSleep.gameObject.SetActive(true);
                 }
@@ -346,11 +346,11 @@ public class FarmLandController : MonoBehaviour, IPointerClickHandler, IPointerD
             {
                 // An empty leftmost plot sleeps only when both other plots in its row are planted.
                 // This reads index + 1 and index + 2.
-                FarmLandInfo neightbourCropInfo = FarmLandManager.Instance.farmLandInfoList[farmLandInfo.farmlandIndex + 1];
-                FarmLandInfo neightbourCropInfo2 = FarmLandManager.Instance.farmLandInfoList[farmLandInfo.farmlandIndex + 2];
+                FarmLandInfo neighbourFarmLandInfo = FarmLandManager.Instance.farmLandInfoList[farmLandInfo.farmlandIndex + 1];
+                FarmLandInfo neighbourFarmLandInfo2 = FarmLandManager.Instance.farmLandInfoList[farmLandInfo.farmlandIndex + 2];
                 
-                if (neightbourCropInfo.cropState != CropState.None &&
-                    neightbourCropInfo2.cropState != CropState.None)
+                if (neighbourFarmLandInfo.cropState != CropState.None &&
+                    neighbourFarmLandInfo2.cropState != CropState.None)
                 {
                     armatureSleep.gameObject.SetActive(true);
                 }
@@ -493,7 +493,7 @@ public class FarmLandController : MonoBehaviour, IPointerClickHandler, IPointerD
                     farmLandInfo.cropID = 0;
                     farmLandInfo.cropState = CropState.None;
                     RewardInfo rewardInfo = new RewardInfo();
-                    rewardInfo.rewardID = 2;
+                    rewardInfo.rewardID = PlayerAttribute.Gold;
                     rewardInfo.rewardNum = 3000;
                 
                     UIDataManager.Instance.gatherCropsRewardWithExpFlag = false;

@@ -50,9 +50,9 @@ public class FarmLandManager : MonoBehaviour
 		//注册消息
 		msgReceiver = new QMsgReceiver();
 		//初始化锁的对象
-		lockSprite6 = CustomExtendMethod.GetChildByName(this.transform, "LockSprite6");
-		lockSprite9 = CustomExtendMethod.GetChildByName(this.transform, "LockSprite9");
-		lockSprite12 = CustomExtendMethod.GetChildByName(this.transform, "LockSprite12");
+		lockSprite6 = this.transform.GetChildByName("LockSprite6");
+		lockSprite9 = this.transform.GetChildByName("LockSprite9");
+		lockSprite12 = this.transform.GetChildByName("LockSprite12");
 	}
 
 	private void InitFarmLandList()
@@ -96,7 +96,7 @@ public class FarmLandManager : MonoBehaviour
 			farmLandInfoList.Add(farmLandInfo);
 
 			//初始化土地格子的对象
-			Transform farmLand = CustomExtendMethod.GetChildByName(this.transform, "FarmLand" + i);
+			Transform farmLand = this.transform.GetChildByName("FarmLand" + i);
 			farmLandList.Add(farmLand);
 		}
 	}
@@ -329,16 +329,15 @@ public class FarmLandManager : MonoBehaviour
 		//概率性弹出奖励激励面板
 		if (!UIDataManager.Instance.isInNewbieGuide)
 		{
-			// Random.Range(0, 100) returns a float in [0, 100). Truncated, values 0..19 give
-			// roughly a 20% chance, and the second roll splits the reward id about evenly between
-			// 2 and 200.
-			int odds = (int)UnityEngine.Random.Range(0, 100);
+			// Random.Range(0, 100) returns an int in 0..99, so values 0..19 give a 20% chance;
+			// the second roll picks 2 or 200 evenly.
+			int odds = UnityEngine.Random.Range(0, 100);
 			if (odds < 20)//概率20%
 			{
 				RewardInfo rewardInfo = new RewardInfo();
-				int rewardItemIndex = (int)UnityEngine.Random.Range(0, 100);
+				int rewardItemIndex = UnityEngine.Random.Range(0, 100);
 				if (rewardItemIndex < 50)
-					rewardInfo.rewardID = 2;
+					rewardInfo.rewardID = PlayerAttribute.Gold;
 				else
 					rewardInfo.rewardID = 200;
 				rewardInfo.rewardNum = 5;
@@ -368,10 +367,10 @@ public class FarmLandManager : MonoBehaviour
 		if (!isOfferForAD)
 		{
 			//正常收获
-			int cropGet = (int)UnityEngine.Random.Range(2, 20);
+			int cropGet = UnityEngine.Random.Range(2, 20);
 
 			RewardInfo rewardInfo = new RewardInfo();
-			rewardInfo.rewardID = 2;
+			rewardInfo.rewardID = PlayerAttribute.Gold;
 			rewardInfo.rewardNum = cropGet;
 			UIDataManager.Instance.gatherCropsRewardWithExpFlag = true;
 			//展示采摘作物成功的1倍奖励领取界面
@@ -546,8 +545,7 @@ public class FarmLandManager : MonoBehaviour
 		for (int i = 0; i < farmLandInfoList.Count; i++)
 		{
 			FarmLandInfo farmLandInfo = farmLandInfoList[i];
-			// cropState 0 is treated as empty, the same as CropState.None used elsewhere.
-			if (!farmLandInfo.isLocked && (int)farmLandInfo.cropState == 0)
+			if (!farmLandInfo.isLocked && farmLandInfo.cropState == CropState.None)
 			{
 				return i;
 			}
@@ -573,8 +571,7 @@ public class FarmLandManager : MonoBehaviour
 	public int GetShowHandFarmLandIndex()
 	{
 		// Ripe crops win over empty plots. -1 means no hint is shown.
-		int resultIndex = -1;
-		resultIndex = GetFruitFarmLandIndex();
+		int resultIndex = GetFruitFarmLandIndex();
 		if (resultIndex >= 0)
 		{
 			return resultIndex;
