@@ -91,8 +91,8 @@ public class MainPanelController : BasePanelController,QFramework.IMsgReceiver
         target_task = getArr(PlayerInfo.Instance.gameCfg["target_task"].ToString());
         updateGiftbox();
         HttpManager.Instance.RequestProfitTaskDetail(setProfitTaskDetail);
-        string withdrawId = PlayerInfo.Instance.gameCfg["withdrawTask"].ToString();
-        withdrawTask = PlayerInfo.Instance.getCfgData(withdrawId);
+        string withdrawCfgStr = PlayerInfo.Instance.gameCfg["withdrawTask"].ToString();
+        withdrawTask = PlayerInfo.Instance.getCfgData(withdrawCfgStr);
         Refresh();
         imagePlaneModel.texture = ResourceManager.Instance.GetTexture("PlaneModelTexture/planeModelRenderTexture");
         
@@ -165,22 +165,22 @@ public class MainPanelController : BasePanelController,QFramework.IMsgReceiver
 
         // The box count resets once per calendar day. The first run only stores today's date, and
         // a later run with a different date sets the count to 0 and saves it.
-        string newYear = PlayerPrefs.GetString("giftBox_time");
-        string year = System.DateTime.Now.ToString("yyyy-MM-dd");
+        string savedDate = PlayerPrefs.GetString("giftBox_time");
+        string today = System.DateTime.Now.ToString("yyyy-MM-dd");
         PlayerInfo.Instance.LoadBoxCount();
         
         if (PlayerPrefs.HasKey("giftBox_time"))
         {
-            if (year != newYear)
+            if (today != savedDate)
             {
                 PlayerInfo.Instance.boxCount = 0;
                 PlayerInfo.Instance.SaveBoxCount();
-                    PlayerPrefs.SetString("giftBox_time", year);
+                    PlayerPrefs.SetString("giftBox_time", today);
             }
         }
         else
         {
-            PlayerPrefs.SetString("giftBox_time", year);
+            PlayerPrefs.SetString("giftBox_time", today);
         }
 		
         giftBoxTime.Instance.init();
@@ -223,16 +223,16 @@ public class MainPanelController : BasePanelController,QFramework.IMsgReceiver
     {
         Transform rank = topPanel.GetChildByName("Rank").GetChildByName("TextRank");
         string userLevel = PlayerInfo.Instance.getUserData("level");
-        string levelCfgId = PlayerInfo.Instance.gameCfg["level_name"].ToString();
-        Dictionary<string, string> cfgInfo = PlayerInfo.Instance.getCfgData(levelCfgId);
+        string levelCfgStr = PlayerInfo.Instance.gameCfg["level_name"].ToString();
+        Dictionary<string, string> cfgInfo = PlayerInfo.Instance.getCfgData(levelCfgStr);
         if (cfgInfo.ContainsKey(userLevel))
         {
             // Strips one leading and one trailing character from the config name. A value of
             // length under 2 throws, so every level name must carry at least one character on each
             // side of it.
-            string name = cfgInfo[userLevel].Remove(0, 1);
-            string name_ = name.Remove(name.Length - 1, 1);
-            rank.GetComponent<TextMeshProUGUI>().text = "Lv." + userLevel + name_;
+            string trimmedStart = cfgInfo[userLevel].Remove(0, 1);
+            string levelName = trimmedStart.Remove(trimmedStart.Length - 1, 1);
+            rank.GetComponent<TextMeshProUGUI>().text = "Lv." + userLevel + levelName;
         }
         else
         {
@@ -248,15 +248,12 @@ public class MainPanelController : BasePanelController,QFramework.IMsgReceiver
     private IEnumerator DownSprite()
     {
         UnityEngine.Networking.UnityWebRequest wr = new UnityEngine.Networking.UnityWebRequest(PlayerInfo.Instance.wxImgUrl);
-        UnityEngine.Networking.DownloadHandlerTexture texD1 = new UnityEngine.Networking.DownloadHandlerTexture(true);
-        wr.downloadHandler = texD1;
+        UnityEngine.Networking.DownloadHandlerTexture textureHandler = new UnityEngine.Networking.DownloadHandlerTexture(true);
+        wr.downloadHandler = textureHandler;
         yield return wr.SendWebRequest();
-        int width = 1920;
-        int  height = 1080;
         if (!wr.isNetworkError)
         {
-            var t = new Texture2D(width, height);
-            t = texD1.texture;
+            Texture2D t = textureHandler.texture;
             Sprite createdSprite = Sprite.Create(t, new Rect(0, 0, t.width, t.height),
                 new Vector2(0.5f, 0.5f));
             topPanel.GetChildByName("Photo").GetChildByName("mask")
@@ -356,13 +353,12 @@ public class MainPanelController : BasePanelController,QFramework.IMsgReceiver
         }
         else
         {
-            var time = getS(subscribeTime);
-            txt.GetComponent<TextMeshProUGUI>().text = time;
+            txt.GetComponent<TextMeshProUGUI>().text = getCountdownString(subscribeTime);
             Invoke("runTime",1);
         }
     }
     
-    string getS(int time)
+    string getCountdownString(int time)
     {
         // Integer division already floors the value. 3725 s gives 1 h, 2 min, 5 s, shown as
         // "01:02:05". Each part is padded to two digits.
@@ -401,7 +397,7 @@ public class MainPanelController : BasePanelController,QFramework.IMsgReceiver
         int nowYears = now.Year;
         int nowMonth = now.Month;
         int nowDay = now.Day;
-        bool isSing = true;
+        bool needSign = true;
         // Only the first 7 records are read, matching the requested page size of 7. The claim
         // request goes out when the loop first reaches an index past the returned records and no
         // record dated today was seen. With 7 or more records it is never sent.
@@ -409,16 +405,16 @@ public class MainPanelController : BasePanelController,QFramework.IMsgReceiver
         {
             if (i < data["data"].Count)
             {
-                System.DateTime singDate = System.DateTime.Parse(data["data"][i]["time"].ToString());
-                int years = singDate.Year;
-                int month = singDate.Month;
-                int day = singDate.Day;
+                System.DateTime signDate = System.DateTime.Parse(data["data"][i]["time"].ToString());
+                int years = signDate.Year;
+                int month = signDate.Month;
+                int day = signDate.Day;
                 if (years == nowYears && month == nowMonth && nowDay == day)
                 {
-                    isSing = false;
+                    needSign = false;
                 }
             }
-            else if (isSing)
+            else if (needSign)
             {
                 HttpManager.Instance.RequestSignGain();
                 break;
@@ -618,8 +614,8 @@ public class MainPanelController : BasePanelController,QFramework.IMsgReceiver
     
     public void updateSingState()
     {
-        List<int> taskInfo = new List<int>() { 1 };
-        HttpManager.Instance.RequestTaskUnGainNum(taskInfo, setSingState); 
+        List<int> taskIds = new List<int>() { 1 };
+        HttpManager.Instance.RequestTaskUnGainNum(taskIds, setSingState); 
     }
     
     void setSingState(string jsonStr)
@@ -653,8 +649,8 @@ public class MainPanelController : BasePanelController,QFramework.IMsgReceiver
     
     public void updateTargetState()
     {
-        List<int> taskInfo = new List<int>() { 10 };
-        HttpManager.Instance.RequestTaskUnGainNum(taskInfo, setTargetState); 
+        List<int> taskIds = new List<int>() { 10 };
+        HttpManager.Instance.RequestTaskUnGainNum(taskIds, setTargetState); 
     }
     
     void setTargetState(string jsonStr)
@@ -795,9 +791,9 @@ public class MainPanelController : BasePanelController,QFramework.IMsgReceiver
     {
         // Withdrawal stages are tried in order under config keys "2", then "3", then "5". The next
         // stage is checked only when the current one's reward is already claimed (gain is not 0).
-        string value2 = withdrawTask["2"];
-        List<int> list = getArr(value2, '-');
-        JsonData info = getNowTask(list);
+        string stageTaskIds = withdrawTask["2"];
+        List<int> taskIds = getArr(stageTaskIds, '-');
+        JsonData info = getNowTask(taskIds);
         if (info == null)
         {
             CashProgress.gameObject.SetActive(false);
@@ -837,9 +833,9 @@ public class MainPanelController : BasePanelController,QFramework.IMsgReceiver
         }
         else
         {
-            value2 = withdrawTask["3"];
-            list = getArr(value2, '-');
-            info = getNowTask(list);
+            stageTaskIds = withdrawTask["3"];
+            taskIds = getArr(stageTaskIds, '-');
+            info = getNowTask(taskIds);
             if (info == null)
             {
                 CashProgress.gameObject.SetActive(false);
@@ -874,9 +870,9 @@ public class MainPanelController : BasePanelController,QFramework.IMsgReceiver
             }
             else
             {
-                value2 = withdrawTask["5"];
-                list = getArr(value2, '-');
-                info = getNowTask(list);
+                stageTaskIds = withdrawTask["5"];
+                taskIds = getArr(stageTaskIds, '-');
+                info = getNowTask(taskIds);
                 if (info == null)
                 {
                     CashProgress.gameObject.SetActive(false);
@@ -885,8 +881,8 @@ public class MainPanelController : BasePanelController,QFramework.IMsgReceiver
                 taskCfgInfo = withdrawTaskList[info["taskId"].ToString()];
                 // A hidden task in the last stage hides the progress bar even when its reward is
                 // unclaimed.
-                bool isRepeat = (bool)info["hidden"];
-                if (int.Parse(info["gain"].ToString()) == 0 && !isRepeat)
+                bool isHidden = (bool)info["hidden"];
+                if (int.Parse(info["gain"].ToString()) == 0 && !isHidden)
                 {
                     CashProgress.gameObject.SetActive(true);
                     CashProgress.GetChildByName("ImageRightRedEnvelope").GetChildByName("TextRightCash").GetComponent<TextMeshProUGUI>().text = taskCfgInfo["content"] + "元";
@@ -932,11 +928,11 @@ public class MainPanelController : BasePanelController,QFramework.IMsgReceiver
         for (int i = 0; i < list.Count; i++)
         {
             JsonData info = withdrawTaskInfo[list[i].ToString()];
-            bool type = (bool) info["hidden"];
+            bool isHidden = (bool) info["hidden"];
             int rewardStatus = int.Parse(info["gain"].ToString());
             int finishStatus = int.Parse(info["finish"].ToString());
             bool isGetRewards = this.isGetRewards(info);
-            if (!type)
+            if (!isHidden)
             {
                 if (finishStatus == 1 && rewardStatus == 1 && isGetRewards)
                 {
@@ -965,28 +961,28 @@ public class MainPanelController : BasePanelController,QFramework.IMsgReceiver
     {
         // The dates are compared as "yyyy-MM-dd" strings, so only the calendar day counts and the
         // time of day is ignored.
-        string newYear = System.DateTime.Now.ToString("yyyy-MM-dd");
+        string today = System.DateTime.Now.ToString("yyyy-MM-dd");
         System.DateTime date = System.DateTime.Parse(info["ctime"].ToString());
-        string year = date.ToString("yyyy-MM-dd");
-        if (newYear == year)
+        string taskDay = date.ToString("yyyy-MM-dd");
+        if (today == taskDay)
         {
             return true;
         }
         return false;
     }
     
-    List<int> getArr(string s, char s1 = ',')
+    List<int> getArr(string s, char separator = ',')
     {
         List<int> arr = new List<int>();
         // Drops the first and last characters before splitting. For "[3,5,8]" that leaves "3,5,8",
         // which gives {3, 5, 8}. Every piece must parse as an int, so a config value with an empty
         // slot throws.
-        var s2 = s.Remove(0, 1);
-        var s3 = s2.Remove(s2.Length - 1, 1);
-        string[] s4 = s3.Split(s1);
-        for (int k = 0; k < s4.Length; k++)
+        var withoutFirst = s.Remove(0, 1);
+        var inner = withoutFirst.Remove(withoutFirst.Length - 1, 1);
+        string[] parts = inner.Split(separator);
+        for (int k = 0; k < parts.Length; k++)
         {
-            arr.Add(int.Parse(s4[k]));
+            arr.Add(int.Parse(parts[k]));
         }
         return arr;
     }
@@ -996,12 +992,11 @@ public class MainPanelController : BasePanelController,QFramework.IMsgReceiver
         int isNewGuide = PlayerPrefs.GetInt("isNewGuide");
         bool withdrawStatus = bool.Parse(PlayerInfo.Instance.getUserData("iswithdraw"));
         string cfgStr = PlayerInfo.Instance.gameCfg["user_withdraw_value"].ToString();
-        Dictionary<string, string> cfgInfo = new Dictionary<string, string>();
-        cfgInfo = PlayerInfo.Instance.getCfgData(cfgStr);
+        Dictionary<string, string> cfgInfo = PlayerInfo.Instance.getCfgData(cfgStr);
         float goldNum = PlayerInfo.Instance.gold;
         // The guide shows only when it has never been marked, the user has not withdrawn, and the
         // balance reaches the first withdrawal threshold in the config.
-        if (isNewGuide == 0 && withdrawStatus == false && goldNum >= float.Parse(cfgInfo["1"].ToString()))
+        if (isNewGuide == 0 && withdrawStatus == false && goldNum >= float.Parse(cfgInfo["1"]))
         {
             PlayerInfo.Instance.newGuideIndex = 1;
             newGuide.gameObject.SetActive(true);

@@ -91,7 +91,7 @@ public class MainUIManager : MonoBehaviour,IMsgReceiver
             return null;
         }
 
-        GameObject basePanel = Instantiate(basePanelPrefab) as GameObject;
+        GameObject basePanel = Instantiate(basePanelPrefab);
         // worldPositionStays false keeps the prefab's local layout instead of preserving its world
         // transform under the new parent.
         basePanel.transform.SetParent(basePanelContainer, false);
@@ -135,7 +135,7 @@ public class MainUIManager : MonoBehaviour,IMsgReceiver
     public void addPopupPanel(GameObject Prefab)
     {
         // Builds a new popup from a prefab and puts it on top of the other popups.
-        GameObject popupPanel = GameObject.Instantiate(Prefab) as GameObject;
+        GameObject popupPanel = GameObject.Instantiate(Prefab);
         popupPanel.transform.SetParent(popupPanelContainer, false);
         popupPanel.transform.localPosition = new Vector3(0, 0, 0);
         popupPanel.transform.localScale = new Vector3(1, 1, 1);
@@ -149,7 +149,7 @@ public class MainUIManager : MonoBehaviour,IMsgReceiver
     /// <param name="popupPanel">已创建的弹出界面</param>
     public  void AddPopup(GameObject popupPanel)
     {
-        // Same placement as addPopup but for an instance the caller already created; the caller
+        // Same placement as addPopupPanel but for an instance the caller already created; the caller
         // still owns creating it.
         popupPanel.transform.SetParent(popupPanelContainer, false);
         popupPanel.transform.localPosition = new Vector3(0, 0, 0);
@@ -216,8 +216,8 @@ public class MainUIManager : MonoBehaviour,IMsgReceiver
         UIDataManager.Instance.gatherCropsRewardType = GetGatherCropsRewardTypeFromID(rewardInfo.rewardID);
         // The cast drops any fraction, so 2.9 shows as 2.
         UIDataManager.Instance.gatherCropsRewardCount = (int)rewardInfo.rewardNum;
-        GameObject Prefab = XAssetPoolManager.Instance.GetObject("Prefabs/MainUI/PlantCrops/GatherCropsSuccessPanel.prefab");
-        MainUIManager.Instance.AddPopup(Prefab);
+        GameObject popupPanel = XAssetPoolManager.Instance.GetObject("Prefabs/MainUI/PlantCrops/GatherCropsSuccessPanel.prefab");
+        MainUIManager.Instance.AddPopup(popupPanel);
     }
 
     //从itemID转换成现金红包、钻石、经验值
@@ -238,15 +238,15 @@ public class MainUIManager : MonoBehaviour,IMsgReceiver
     {
         UIDataManager.Instance.happyTipStr = tipStr;
         UIDataManager.Instance.happyTipTitleStr = titleStr;
-        GameObject Prefab = XAssetPoolManager.Instance.GetObject("Prefabs/MainUI/HappyTip/HappyTipPanel.prefab");
-        MainUIManager.Instance.AddPopup(Prefab);
+        GameObject popupPanel = XAssetPoolManager.Instance.GetObject("Prefabs/MainUI/HappyTip/HappyTipPanel.prefab");
+        MainUIManager.Instance.AddPopup(popupPanel);
     }
 
     public void ShowPlantRewardTipPanel(RewardInfo rewardInfo)
     {
         UIDataManager.Instance.plantRewardInfo = rewardInfo;
-        GameObject Prefab = XAssetPoolManager.Instance.GetObject("Prefabs/MainUI/HappyTip/PlantRewardTipPanel.prefab");
-        MainUIManager.Instance.AddPopup(Prefab);
+        GameObject popupPanel = XAssetPoolManager.Instance.GetObject("Prefabs/MainUI/HappyTip/PlantRewardTipPanel.prefab");
+        MainUIManager.Instance.AddPopup(popupPanel);
     }
 
     void updateGold()

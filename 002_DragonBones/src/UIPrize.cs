@@ -58,7 +58,7 @@ public class UIPrize : MonoBehaviour,IMsgReceiver
     /// Eight slots 45 degrees apart; a prize's index in the sorted list picks its angle, so at most
     /// 8 prizes fit.
     /// </summary>
-    int[] gleArr = new int[] { 0, 45, 90, 135, 180, 225, 270, 315 };     //配置齿轮面上的8个角度
+    int[] slotAngles = new int[] { 0, 45, 90, 135, 180, 225, 270, 315 };     //配置齿轮面上的8个角度
     private Dictionary<string, string> itemTitle = new Dictionary<string, string>();
     List<PrizeItem> prizeList = new List<PrizeItem>();
 
@@ -114,7 +114,6 @@ public class UIPrize : MonoBehaviour,IMsgReceiver
         int nLen = data["data"].Count;
         for (int i = 0; i < nLen; i++)
         {
-            int id1 = int.Parse(data["data"][i]["id"].ToString());
             if (((IDictionary)data["data"][i]).Contains("rewards"))
             {
                 prizeList.Add(new PrizeItem(int.Parse(data["data"][i]["id"].ToString()), (string)data["data"][i]["prizeId"], (string)data["data"][i]["rewards"], (string)data["data"][i]["title"]));
@@ -265,7 +264,7 @@ public class UIPrize : MonoBehaviour,IMsgReceiver
                     this.awardInfo.index = i;
                     // Index comes from the sorted list, so the wheel lands on the slot showing
                     // this prize.
-                    float angle = gleArr[this.awardInfo.index];
+                    float angle = slotAngles[this.awardInfo.index];
                     prizeAngle.localRotation = Quaternion.Euler(new Vector3(0, 0, angle));
 
                     sequence = DOTween.Sequence();
@@ -350,15 +349,15 @@ public class UIPrize : MonoBehaviour,IMsgReceiver
         for (int i = 0; i < nLen; i++)
         {
             Transform item = Instantiate(logItem);
-            item.transform.SetParent(logContent);
-            item.transform.localPosition = new Vector3(0, 0, 0);
-            item.transform.localScale = new Vector3(1, 1, 1);
+            item.SetParent(logContent);
+            item.localPosition = new Vector3(0, 0, 0);
+            item.localScale = new Vector3(1, 1, 1);
             item.gameObject.SetActive(true);
 
             string[] time = (jsonData["data"][i]["createTime"].ToString()).Split(' ');
             // Throws if the server returns a prizeId not loaded by getPrizeInfo.
-            string str1 = itemTitle[jsonData["data"][i]["prizeId"].ToString()];
-            item.GetComponent<TextMeshProUGUI>().text = time[0] + "抽中" + str1;
+            string title = itemTitle[jsonData["data"][i]["prizeId"].ToString()];
+            item.GetComponent<TextMeshProUGUI>().text = time[0] + "抽中" + title;
         }
 
     }

@@ -37,18 +37,17 @@ public class onLineGift : MonoBehaviour, IMsgReceiver
 
     void init()
     {
-        string str = PlayerInfo.Instance.gameCfg["user_box_income"].ToString();
-        incomeList = PlayerInfo.Instance.getCfgData(str);
+        string incomeCfgStr = PlayerInfo.Instance.gameCfg["user_box_income"].ToString();
+        incomeList = PlayerInfo.Instance.getCfgData(incomeCfgStr);
 
-        string str1 = PlayerInfo.Instance.gameCfg["user_box_time"].ToString();
-        timeList = PlayerInfo.Instance.getCfgData(str1);
+        string timeCfgStr = PlayerInfo.Instance.gameCfg["user_box_time"].ToString();
+        timeList = PlayerInfo.Instance.getCfgData(timeCfgStr);
 
-        string str2 = PlayerInfo.Instance.gameCfg["create_init_prop_num"].ToString();
-        Dictionary<string, string> numList = new Dictionary<string, string>();
-        numList = PlayerInfo.Instance.getCfgData(str2);
+        string propNumCfgStr = PlayerInfo.Instance.gameCfg["create_init_prop_num"].ToString();
+        Dictionary<string, string> numList = PlayerInfo.Instance.getCfgData(propNumCfgStr);
         // Key "6" is the same prop ID used in the cost requests below, so the max count and the
         // server count refer to one prop.
-        maxTimes = int.Parse((numList["6"]).ToString());
+        maxTimes = int.Parse(numList["6"]);
         times = 0;
 
 
@@ -62,14 +61,13 @@ public class onLineGift : MonoBehaviour, IMsgReceiver
 
     void getOnLineInfo(params object[] paramList)
     {
-        int num = int.Parse(((JsonData)paramList[0])["num"].ToString());
-        times = num;
+        times = int.Parse(((JsonData)paramList[0])["num"].ToString());
         string str = PlayerPrefs.GetString("onlineBoxInfo");
         // Config minutes become seconds: a value of 5 gives 300.
-        var time1 = int.Parse(timeList["1"]) * 60;
+        var firstWait = int.Parse(timeList["1"]) * 60;
         // Add throws if the key exists, so this handler can run only once per instance.
         onLineInfo.Add("times", times.ToString());
-        onLineInfo.Add("time", time1.ToString());
+        onLineInfo.Add("time", firstWait.ToString());
         onLineInfo.Add("date", System.DateTime.Now.ToString("yyyy-MM-dd"));
         if (str == "")
         {
@@ -83,7 +81,7 @@ public class onLineGift : MonoBehaviour, IMsgReceiver
             if (onLineInfo["date"] != System.DateTime.Now.ToString("yyyy-MM-dd"))   //如果不是同一天
             {
                 onLineInfo["times"] = times.ToString();
-                onLineInfo["time"] = time1.ToString();
+                onLineInfo["time"] = firstWait.ToString();
                 onLineInfo["date"] = System.DateTime.Now.ToString("yyyy-MM-dd");
                 string txt = JsonMapper.ToJson(onLineInfo);
                 PlayerPrefs.SetString("onlineBoxInfo", txt);
@@ -105,8 +103,7 @@ public class onLineGift : MonoBehaviour, IMsgReceiver
                 timeLbl.GetComponent<TextMeshProUGUI>().text = "可领取";
                 return;
             }
-            string str2 = getS(_time);
-            timeLbl.transform.GetComponent<TextMeshProUGUI>().text = str2;
+            timeLbl.GetComponent<TextMeshProUGUI>().text = getCountdownString(_time);
         }
     }
 
@@ -123,8 +120,7 @@ public class onLineGift : MonoBehaviour, IMsgReceiver
             // positive value.
             return;
         }
-        string str = getS(_time);
-        timeLbl.GetComponent<TextMeshProUGUI>().text = str;
+        timeLbl.GetComponent<TextMeshProUGUI>().text = getCountdownString(_time);
 
         // Rescheduling before saving keeps a one-second tick even if the save is slow.
         Invoke("runTime", 1);
@@ -133,22 +129,22 @@ public class onLineGift : MonoBehaviour, IMsgReceiver
         PlayerPrefs.SetString("onlineBoxInfo", txt);
     }
 
-    string getS(int time)
+    string getCountdownString(int time)
     {
         // Integer division already floors: 125 gives 2 and sec 5, shown as "2分5秒可领取".
-        int dec = Mathf.FloorToInt(time / 60);
-        string s = "";
-        if (dec > 0)
+        int minute = Mathf.FloorToInt(time / 60);
+        string minuteStr = "";
+        if (minute > 0)
         {
-            s = dec.ToString() + "分";
+            minuteStr = minute.ToString() + "分";
         }
         else
         {
-            s = "";
+            minuteStr = "";
         }
         int sec = time % 60;
-        var s1 = sec.ToString() + "秒";
-        return s + s1 + "可领取";
+        var secondStr = sec.ToString() + "秒";
+        return minuteStr + secondStr + "可领取";
     }
 
     public void onBtn()

@@ -319,7 +319,7 @@ public class MainPanelTests
         go.SetActive(false);
         object[] targets = { go.AddComponent<MainPanelController>(), go.AddComponent<onLineGift>() };
         Func<int, int, string> getS = (target, seconds) => (string)targets[target].GetType()
-            .GetMethod("getS", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(targets[target], new object[] { seconds });
+            .GetMethod("getCountdownString", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(targets[target], new object[] { seconds });
 
         Assert.Equal("01:02:05后提现", getS(0, 3725));
         Assert.Equal("00:00:09后提现", getS(0, 9));
