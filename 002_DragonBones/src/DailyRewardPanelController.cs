@@ -67,7 +67,7 @@ public class DailyRewardPanelController : MonoBehaviour
 
         int needExp = DataManager.Instance.GetExpByLevel(PlayerInfo.Instance.playerLevel);
 
-        int expBarValue = (int)(876 * haveExp / needExp);
+        int expBarValue = 876 * haveExp / needExp;
 
         expBarMask.rectTransform.sizeDelta = new Vector2(expBarValue, 42);
 
@@ -115,11 +115,11 @@ public class DailyRewardPanelController : MonoBehaviour
 
         List<TaskInfo> taskList = new List<TaskInfo>();
 
-        List<int> requestTaskType = UIDataManager.Instance.dailyRewardTaskIDList;
+        List<int> taskIDList = UIDataManager.Instance.dailyRewardTaskIDList;
 
-        for (int i = 0; i < requestTaskType.Count; i++)
+        for (int i = 0; i < taskIDList.Count; i++)
         {
-            TaskInfo taskInfo = DataManager.Instance.taskInfoDic[requestTaskType[i]];
+            TaskInfo taskInfo = DataManager.Instance.taskInfoDic[taskIDList[i]];
 
             taskList.Add(taskInfo);
         }
@@ -135,19 +135,17 @@ public class DailyRewardPanelController : MonoBehaviour
         {
             TaskInfo taskInfo = taskList[i];
 
-            GameObject cashRecorder = XAssetPoolManager.Instance.GetObject("Prefabs/MainUI/DailyReward/DailyRewardRender.prefab");
+            GameObject dailyRewardRender = XAssetPoolManager.Instance.GetObject("Prefabs/MainUI/DailyReward/DailyRewardRender.prefab");
 
-            cashRecorder.transform.SetParent(scrollContent, false);
+            dailyRewardRender.transform.SetParent(scrollContent, false);
 
-            cashRecorder.GetComponent<DailyRewardRenderController>().SetData(taskInfo);
+            dailyRewardRender.GetComponent<DailyRewardRenderController>().SetData(taskInfo);
         }
     }
 
     private void OnRewardedVideoClosed(params object[] paramList)
     {
-        string type = paramList[0].ToString();
-
-        if(type == ShowRewardedVideoType.Daily_Reward.ToString())
+        if(paramList[0].ToString() == ShowRewardedVideoType.Daily_Reward.ToString())
         {
             HttpManager.Instance.RequestCostProp(220, 1);
 

@@ -49,13 +49,13 @@ public class GetCashPanelController : MonoBehaviour
 
         (this.scrollContent as RectTransform).anchoredPosition = Vector2.zero;
 
-        // Task 11 is sent in the list and detail requests; the rendered list comes from
+        // Task type 11 is sent in the list and detail requests; the rendered list comes from
         // UIDataManager.getCashTaskIDList instead.
-        List<int> taskIDList = new List<int>();
-        taskIDList.Add(11);
+        List<int> taskTypeIDList = new List<int>();
+        taskTypeIDList.Add(11);
         HttpManager.Instance.RequestCheckFinishTask(11, 0, -1);
-        HttpManager.Instance.RequestTaskList(1, 100, taskIDList);
-        HttpManager.Instance.RequestTaskDetail(1, 100, taskIDList);
+        HttpManager.Instance.RequestTaskList(1, 100, taskTypeIDList);
+        HttpManager.Instance.RequestTaskDetail(1, 100, taskTypeIDList);
 
         // Handlers are registered after the requests are sent; this relies on the replies arriving
         // asynchronously, after registration.
@@ -120,9 +120,9 @@ public class GetCashPanelController : MonoBehaviour
         this.textRedEnvelope0.text = "" + PlayerInfo.Instance.gold;
         // The balance is converted to yuan at 10000 units per yuan; for example, 12345 gold shows
         // as about 1.23 yuan when FormatFloatDot2 keeps two decimals.
-        this.textCash0.text = "约 <color=#49bc54>" + StaticFunction.Instance.FormatFloatDot2((float)PlayerInfo.Instance.gold / 10000) + "</color> 元";
+        this.textCash0.text = "约 <color=#49bc54>" + StaticFunction.Instance.FormatFloatDot2(PlayerInfo.Instance.gold / 10000) + "</color> 元";
         this.textRedEnvelope.text = "" + PlayerInfo.Instance.gold;
-        this.textCash.text = "约 <color=#49bc54>" + StaticFunction.Instance.FormatFloatDot2((float)PlayerInfo.Instance.gold / 10000) + "</color> 元";
+        this.textCash.text = "约 <color=#49bc54>" + StaticFunction.Instance.FormatFloatDot2(PlayerInfo.Instance.gold / 10000) + "</color> 元";
 
         // Binding state is judged only by an empty open id; both text pairs and the bind button
         // follow it.
@@ -160,10 +160,10 @@ public class GetCashPanelController : MonoBehaviour
         {
             TaskInfo taskInfo = taskInfoList[i];
 
-            GameObject getCapsuleRender = XAssetPoolManager.Instance.GetObject("Prefabs/MainUI/GetCash/GetCashRender.prefab");
+            GameObject getCashRender = XAssetPoolManager.Instance.GetObject("Prefabs/MainUI/GetCash/GetCashRender.prefab");
             // Passing false keeps the prefab's local layout instead of its world position.
-            getCapsuleRender.transform.SetParent(this.scrollContent, false);
-            getCapsuleRender.GetComponent<GetCashRenderController>().SetData(taskInfo);
+            getCashRender.transform.SetParent(this.scrollContent, false);
+            getCashRender.GetComponent<GetCashRenderController>().SetData(taskInfo);
         }
     }
 

@@ -72,9 +72,9 @@ public class GetCashRecordPanelController : MonoBehaviour
         {
             GetCashRecordInfo getCashRecordInfo = DataManager.Instance.getCashRecordInfoList[i];
 
-            GameObject getCapsuleRender = XAssetPoolManager.Instance.GetObject("Prefabs/MainUI/GetCash/GetCashRecordRender.prefab");
-            getCapsuleRender.transform.SetParent(this.scrollContent, false);
-            getCapsuleRender.GetComponent<GetCashRecordRenderController>().SetData(getCashRecordInfo);
+            GameObject getCashRecordRender = XAssetPoolManager.Instance.GetObject("Prefabs/MainUI/GetCash/GetCashRecordRender.prefab");
+            getCashRecordRender.transform.SetParent(this.scrollContent, false);
+            getCashRecordRender.GetComponent<GetCashRecordRenderController>().SetData(getCashRecordInfo);
         }
     }
 

@@ -63,15 +63,15 @@ public class TaskPanelController : MonoBehaviour
         animationBoxList = new List<Animation>();
         for (int index = 0; index < 4; index++)
         {
-            Transform object0 = transform.GetChildByName("Box" + index);
-            Button buttonBox = object0.GetComponent<Button>();
+            Transform boxTransform = transform.GetChildByName("Box" + index);
+            Button buttonBox = boxTransform.GetComponent<Button>();
 
             // The box index is parsed from the button name in OnButtonBoxClick, so box objects
             // must keep the "Box" + digit naming.
             buttonBox.onClick.AddListener(() => { OnButtonBoxClick(buttonBox.name); });
 
             buttonBoxList.Add(buttonBox);
-            Animation animationBox = object0.GetComponent<Animation>();
+            Animation animationBox = boxTransform.GetComponent<Animation>();
             animationBoxList.Add(animationBox);
         }
     }
@@ -244,8 +244,7 @@ public class TaskPanelController : MonoBehaviour
         QMsgDispatcher.RegisterLogicMsg(msgReceiver, QMsgType.RequestTaskGainSuccess, OnRequestTaskDetailSuccess);//领取成功刷新
         QMsgDispatcher.RegisterLogicMsg(msgReceiver, QMsgType.Farm_Close_TaskPanel, OnFarmCloseTaskPanel);//可以领取箱子时关闭
         QMsgDispatcher.RegisterLogicMsg(msgReceiver, QMsgType.RewardedVideoClosed, OnRewardedVideoClosed);
-        System.DateTime nowTime = System.DateTime.Now;
-        System.DateTime tomorrowTime = nowTime.AddDays(1);
+        System.DateTime tomorrowTime = System.DateTime.Now.AddDays(1);
         // Local midnight of the next day; the countdown in Update targets this value, fixed at
         // open time.
         tomorrow = new System.DateTime(tomorrowTime.Year, tomorrowTime.Month, tomorrowTime.Day, 0, 0, 0);
@@ -333,8 +332,8 @@ public class TaskPanelController : MonoBehaviour
         buttonRedEnvelope.onClick.RemoveListener(OnButtonRedEnvelopeClick);
         for (int index = 0; index < 4; index++)
         {
-            Transform object0 = transform.GetChildByName("Box" + index);
-            Button buttonBox = object0.GetComponent<Button>();
+            Transform boxTransform = transform.GetChildByName("Box" + index);
+            Button buttonBox = boxTransform.GetComponent<Button>();
 
             buttonBox.onClick.RemoveAllListeners();
         }

@@ -62,9 +62,9 @@ public class TaskRenderController : MonoBehaviour
 
                 // Moving the ground by the negated plot position brings that plot to the origin,
                 // e.g. a plot at (200, -50) gives a move target of (-200, 50).
-                Vector3 localPosition = Vector3.zero - targetFarmLand.localPosition;
+                Vector3 endPosition = Vector3.zero - targetFarmLand.localPosition;
 
-                GroundController.Instance.StartAutoMove(localPosition);
+                GroundController.Instance.StartAutoMove(endPosition);
 
                 // 打开种植面板
                 if (!UIDataManager.Instance.isPlantCropsPanelOpen)
@@ -90,9 +90,9 @@ public class TaskRenderController : MonoBehaviour
             {
                 Transform targetFarmLand = FarmLandManager.Instance.farmLandList[0];
 
-                Vector3 localPosition = Vector3.zero - targetFarmLand.localPosition;
+                Vector3 endPosition = Vector3.zero - targetFarmLand.localPosition;
 
-                GroundController.Instance.StartAutoMove(localPosition);
+                GroundController.Instance.StartAutoMove(endPosition);
 
             }
 
@@ -149,10 +149,10 @@ public class TaskRenderController : MonoBehaviour
 			HttpManager.Instance.RequestCheckFinishTask(-1, 1, info.taskID);
 		}
 
-		var queryTypeIDArray = new System.Collections.Generic.List<int>();
-		queryTypeIDArray.Add(16);
-		queryTypeIDArray.Add(17);
-		HttpManager.Instance.RequestTaskDetail(0, 100, queryTypeIDArray);
+		var channelTypes = new System.Collections.Generic.List<int>();
+		channelTypes.Add(16);
+		channelTypes.Add(17);
+		HttpManager.Instance.RequestTaskDetail(0, 100, channelTypes);
 
 		QMsgDispatcher.SendLogicMsg(QMsgSender.Instance, QMsgType.Farm_Close_TaskPanel);
 	}

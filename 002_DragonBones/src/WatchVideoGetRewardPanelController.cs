@@ -81,7 +81,7 @@ public class WatchVideoGetRewardPanelController : MonoBehaviour
 		// interstitial, and 2 or 0 shows a native ad.
 		if (UIDataManager.Instance.watchVideoGetRewardType == WatchVideoGetRewardType.UnlockFarmLand)
 		{
-			int lockFarmLadSerialID = -1;
+			int lockFarmLandSerialID = -1;
 			// Farm lands 3 to 8 are the lockable ones; the serial is the offset from 3, and -1
 			// means none is locked.
 			for (int i = 3; i < 9; i++)
@@ -90,12 +90,12 @@ public class WatchVideoGetRewardPanelController : MonoBehaviour
 
 				if (farmLandInfo.isLocked)
 				{
-					lockFarmLadSerialID = i - 3;
+					lockFarmLandSerialID = i - 3;
 					break;
 				}
 			}
 
-			if (lockFarmLadSerialID != 0 && lockFarmLadSerialID != 3)
+			if (lockFarmLandSerialID != 0 && lockFarmLandSerialID != 3)
 			{
 				Invoke("ShowHalfInterstitialAd", 0.8f);
 			}
@@ -150,25 +150,25 @@ public class WatchVideoGetRewardPanelController : MonoBehaviour
 					break;
 				}
 
-				int lockFarmLadSerialID = -1;
+				int lockFarmLandSerialID = -1;
 				for (int i = 3; i < 9; i++)
 				{
 					FarmLandInfo farmLandInfo = FarmLandManager.Instance.farmLandInfoList[i];
 
 					if (farmLandInfo.isLocked)
 					{
-						lockFarmLadSerialID = i - 3;
+						lockFarmLandSerialID = i - 3;
 						break;
 					}
 				}
 
 				// With no locked plot left, nothing is granted, but the panel still closes.
-				if (lockFarmLadSerialID >= 0)
+				if (lockFarmLandSerialID >= 0)
 				{
-					int goldCount = UIDataManager.Instance.unlockFarmLandRewardList[lockFarmLadSerialID];
+					int goldCount = UIDataManager.Instance.unlockFarmLandRewardList[lockFarmLandSerialID];
 
 					RewardInfo rewardInfo = new RewardInfo();
-					rewardInfo.rewardID = 2;
+					rewardInfo.rewardID = PlayerAttribute.Gold;
 					rewardInfo.rewardNum = goldCount;
 
 					UIDataManager.Instance.gatherCropsRewardWithExpFlag = false;
