@@ -32,7 +32,7 @@ namespace FarmHotUpdate
 
             // The receiver must exist before Start registers handlers with it.
             msgReceiver = new QMsgReceiver();
-            UnityEngine.Debug.LogError("CubeController Awake!");
+            Debug.LogError("CubeController Awake!");
         }
         void Start()
         {

@@ -100,7 +100,7 @@ namespace FarmHotUpdate
 
             Debug.LogError("MainPanelController Start!!");
             buttonLottery.onClick.AddListener(OnButtonLotteryClick);
-            buttonDailyReward.onClick.AddListener(OnButtonDialyRewardClick);
+            buttonDailyReward.onClick.AddListener(OnButtonDailyRewardClick);
             buttonTask.onClick.AddListener(OnButtonTaskClick);
             buttonGetCash.onClick.AddListener(OnButtonGetCashClick);
             buttonAddDiamond.onClick.AddListener(OnButtonAddDiamondClick);
@@ -176,11 +176,11 @@ namespace FarmHotUpdate
         {
             // The payload must be a boxed int; step 6 is the only step this panel answers,
             // pointing the hand at the cash-out button.
-            int postion = (int)paramList[0];
-            if (postion == 6)
+            int guideStep = (int)paramList[0];
+            if (guideStep == 6)
             {
-                Vector2 res = RectTransformUtility.WorldToScreenPoint(MainUIManager.Instance.UICamera, buttonGetCash.transform.position);
-                QMsgDispatcher.SendLogicMsg(QMsgSender.Instance, QMsgType.Farm_Newbie_Guide_Show_Hand, res, postion);
+                Vector2 screenPos = RectTransformUtility.WorldToScreenPoint(MainUIManager.Instance.UICamera, buttonGetCash.transform.position);
+                QMsgDispatcher.SendLogicMsg(QMsgSender.Instance, QMsgType.Farm_Newbie_Guide_Show_Hand, screenPos, guideStep);
             }
         }
 
@@ -207,37 +207,36 @@ namespace FarmHotUpdate
         /// </summary>
         void RefreshButtonRedPoint()
         {
-            List<TaskInfo> _list = new List<TaskInfo>();
-            List<int> selectList;
+            List<TaskInfo> taskInfoList = new List<TaskInfo>();
+            List<int> todayTaskIDList;
             // Odd calendar days use day1TaskIDList and even days day2TaskIDList, e.g. the 31st and
             // the 1st both pick list 1.
             if (DateTime.Now.Day % 2 == 1)
             {
-                selectList = UIDataManager.Instance.day1TaskIDList;
+                todayTaskIDList = UIDataManager.Instance.day1TaskIDList;
             }
             else
             {
-                selectList = UIDataManager.Instance.day2TaskIDList;
+                todayTaskIDList = UIDataManager.Instance.day2TaskIDList;
             }
 
-            for (int i = 0; i < selectList.Count; i++)
+            for (int i = 0; i < todayTaskIDList.Count; i++)
             {
-                if (DataManager.Instance.taskInfoDic.ContainsKey(selectList[i]) == true)
+                if (DataManager.Instance.taskInfoDic.ContainsKey(todayTaskIDList[i]) == true)
                 {
-                    var task = DataManager.Instance.taskInfoDic[selectList[i]];
-                    _list.Add(task);
+                    taskInfoList.Add(DataManager.Instance.taskInfoDic[todayTaskIDList[i]]);
                 }
                 else
                 {
                     // Task IDs missing from taskInfoDic are logged and skipped, not counted.
-                    Debug.LogError("taskID:" + selectList[i]);
+                    Debug.LogError("taskID:" + todayTaskIDList[i]);
                 }
             }
 
             bool exist = false;
-            for (int i = 0; i < _list.Count; i++)
+            for (int i = 0; i < taskInfoList.Count; i++)
             {
-                TaskInfo taskInfo = _list[i];
+                TaskInfo taskInfo = taskInfoList[i];
                 if (taskInfo.isTaskRewardGeted == false && taskInfo.isTaskFinished == true)
                 {
                     exist = true;
@@ -289,7 +288,7 @@ namespace FarmHotUpdate
             GameObject go = XAssetPoolManager.Instance.GetObject("Prefabs/MainUI/Lottery/LotteryPanel.prefab");
             MainUIManager.Instance.AddPopup(go);
         }
-        void OnButtonDialyRewardClick()
+        void OnButtonDailyRewardClick()
         {
             SoundEffectManager.Instance.PlayButtonClickAudio();
             GameObject go = XAssetPoolManager.Instance.GetObject("Prefabs/MainUI/DailyReward/DailyRewardPanel.prefab");
@@ -360,7 +359,7 @@ namespace FarmHotUpdate
         void OnDestroy()
         {
             buttonLottery.onClick.RemoveListener(OnButtonLotteryClick);
-            buttonDailyReward.onClick.RemoveListener(OnButtonDialyRewardClick);
+            buttonDailyReward.onClick.RemoveListener(OnButtonDailyRewardClick);
             buttonTask.onClick.RemoveListener(OnButtonTaskClick);
             buttonGetCash.onClick.RemoveListener(OnButtonGetCashClick);
             buttonAddDiamond.onClick.RemoveListener(OnButtonAddDiamondClick);
@@ -381,8 +380,8 @@ namespace FarmHotUpdate
         void OnGotoNextGuideStep(params object[] paramList)
         {
             // Guide step 6 opens the cash-out panel just like a tap on its button.
-            int postion = (int)paramList[0];
-            if (postion == 6)
+            int guideStep = (int)paramList[0];
+            if (guideStep == 6)
             {
                 OnButtonGetCashClick();
             }
@@ -391,18 +390,15 @@ namespace FarmHotUpdate
 
         Vector2 GetRedEnvelopeScreenPosition()
         {
-            Vector2 screenPosition = RectTransformUtility.WorldToScreenPoint(MainUIManager.Instance.UICamera, imageRedEnvelope.transform.position);
-            return screenPosition;
+            return RectTransformUtility.WorldToScreenPoint(MainUIManager.Instance.UICamera, imageRedEnvelope.transform.position);
         }
         Vector2 GetDiamondScreenPosition()
         {
-            Vector2 screenPosition = RectTransformUtility.WorldToScreenPoint(MainUIManager.Instance.UICamera, imageDiamond.transform.position);
-            return screenPosition;
+            return RectTransformUtility.WorldToScreenPoint(MainUIManager.Instance.UICamera, imageDiamond.transform.position);
         }
         Vector2 GetExpScreenPosition()
         {
-            Vector2 screenPosition = RectTransformUtility.WorldToScreenPoint(MainUIManager.Instance.UICamera, expStar.transform.position);
-            return screenPosition;
+            return RectTransformUtility.WorldToScreenPoint(MainUIManager.Instance.UICamera, expStar.transform.position);
         }
 
     }

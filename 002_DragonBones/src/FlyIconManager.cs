@@ -42,30 +42,30 @@ public class FlyIconManager : MonoBehaviour
     public void FlyIcon(Sprite iconSprite, Vector2 iconSize, Vector2 startPosition, Vector2 endPosition, float duration, int iconNum, float range = 0.3f, bool isRotating = true)
     {
         for (int i = 0; i < iconNum; i++) {
-            float ran = 0.5f;
+            float offset = 0.5f;
             if (i % 4 == 0) {
-                ran = range * 3;
+                offset = range * 3;
             } else if (i % 4 == 1) {
-                ran = -range;
+                offset = -range;
             } else if (i % 4 == 2) {
-                ran = range;
+                offset = range;
             } else if (i % 4 == 3) {
-                ran = -range * 3;
+                offset = -range * 3;
             }
             // The handle is cancelled inside its own callback so the timer fires only once per
             // icon.
             vp_Timer.Handle Timer = new vp_Timer.Handle();
             vp_Timer.In(0.05f * i, () => {
                 Timer.Cancel();
-                FlySingleIcon(iconSprite,iconSize,startPosition,endPosition,duration,ran,isRotating);
+                FlySingleIcon(iconSprite,iconSize,startPosition,endPosition,duration,offset,isRotating);
             }, Timer);
         }
     }
 
-    private void FlySingleIcon(Sprite iconSprite, Vector2 iconSize, Vector2 startPosition, Vector2 endPosition, float duration, float range, bool isRotating = true)
+    private void FlySingleIcon(Sprite iconSprite, Vector2 iconSize, Vector2 startPosition, Vector2 endPosition, float duration, float offset, bool isRotating = true)
     {
         // Sound plays both at launch and on arrival, so each icon plays it twice.
-        PlayDiamodAudio();
+        PlayDiamondAudio();
 
         GameObject flyIcon = PoolManager.Instance.GetObject(flyIconDir);
         flyIcon.transform.SetParent(flyIconContainer);
@@ -79,10 +79,10 @@ public class FlyIconManager : MonoBehaviour
 
         Vector3[] waypoints = new Vector3[3];
         waypoints[0] = this.transform.localPosition;
-        float randomRange = UnityEngine.Random.Range(-range, range);
-        // The curve's middle point sits (1 + range) / 2 of the way along x, and halfway along y.
-        // With range 0.9 it is at 95% of x; with -0.9 it is at 5%.
-        waypoints[1] = new Vector3(this.transform.localPosition.x + (endPosition.x - this.transform.localPosition.x) * (1 +  range) / 2, (endPosition.y + this.transform.localPosition.y) / 2, 0);
+        float randomRange = UnityEngine.Random.Range(-offset, offset);
+        // The curve's middle point sits (1 + offset) / 2 of the way along x, and halfway along y.
+        // With offset 0.9 it is at 95% of x; with -0.9 it is at 5%.
+        waypoints[1] = new Vector3(this.transform.localPosition.x + (endPosition.x - this.transform.localPosition.x) * (1 +  offset) / 2, (endPosition.y + this.transform.localPosition.y) / 2, 0);
         waypoints[2] = new Vector3(endPosition.x, endPosition.y, 0);
 
         // The icon returns to the pool only when the path completes, so a killed tween leaves it
@@ -94,7 +94,7 @@ public class FlyIconManager : MonoBehaviour
 
     private void FlyIconEnd(GameObject flyIcon)
     {
-        PlayDiamodAudio();
+        PlayDiamondAudio();
         PoolManager.Instance.ReturnObject(flyIcon);
     }
 
@@ -110,7 +110,7 @@ public class FlyIconManager : MonoBehaviour
 
     private void FlySingleIcon2(Sprite iconSprite, Vector2 iconSize, Vector2 startPosition, Vector2 endPosition, float duration, float range, bool isRotating = true)
     {
-        PlayDiamodAudio();
+        PlayDiamondAudio();
 
         GameObject flyIcon = PoolManager.Instance.GetObject(flyIconDir);
         flyIcon.transform.SetParent(flyIconContainer);
@@ -163,7 +163,7 @@ public class FlyIconManager : MonoBehaviour
 
     private void FlyIconEnd2(GameObject flyIcon)
     {
-        PlayDiamodAudio();
+        PlayDiamondAudio();
         PoolManager.Instance.ReturnObject(flyIcon);
     }
 
@@ -205,7 +205,6 @@ public class FlyIconManager : MonoBehaviour
         // The screen position is converted into this object's rect space, which is also where the
         // icon positions live.
         Vector2 targetPosition = Instance.ScreenToUIPosition(targetScreenPosition);
-        Vector2 startPosition = Vector2.zero;
 
         // Target and count are kept in fields because Invoke cannot pass arguments. A second call
         // within 1.5s overwrites them, so each pending text shows the latest values.
@@ -227,11 +226,11 @@ public class FlyIconManager : MonoBehaviour
     {
         // A zero or negative count shows icons with no "+" text.
         if (flyRedEnvelopeCount > 0) {
-            ShowFlyText((Vector2)flyRedEnvelopeEndPosition, ("+" + flyRedEnvelopeCount ?? ""), new Color(1,1,1,1));
+            ShowFlyText(flyRedEnvelopeEndPosition, "+" + flyRedEnvelopeCount, new Color(1,1,1,1));
         }
     }
 
-    private void PlayDiamodAudio()
+    private void PlayDiamondAudio()
     {
         diamondAudio.Play();
     }
@@ -255,7 +254,6 @@ public class FlyIconManager : MonoBehaviour
     public void FlyExpIcon(Vector2 targetScreenPosition)
     {
         Vector2 targetPosition = Instance.ScreenToUIPosition(targetScreenPosition);
-        Vector2 startPosition = Vector2.zero;
 
         Sprite expSprite = ResourceManager.Instance.GetSprite("Texture/Icon/expIcon");
         // This uses the staggered curved flight with a small spread, and no amount text follows.
@@ -270,7 +268,6 @@ public class FlyIconManager : MonoBehaviour
     public void FlyStarIcon(Vector2 targetScreenPosition, float starCount = 0)
     {
         Vector2 targetPosition = Instance.ScreenToUIPosition(targetScreenPosition);
-        Vector2 startPosition = Vector2.zero;
 
         flyStarEndPosition = targetPosition;
         flyStarCount = starCount;
@@ -289,7 +286,7 @@ public class FlyIconManager : MonoBehaviour
     {
         if (flyStarCount > 0)
         {
-            ShowFlyText((Vector2)flyStarEndPosition, ("+" + flyStarCount ?? ""), new Color(1, 1, 1, 1));
+            ShowFlyText(flyStarEndPosition, "+" + flyStarCount, new Color(1, 1, 1, 1));
         }
     }
 
@@ -300,7 +297,6 @@ public class FlyIconManager : MonoBehaviour
     public void FlyDiamondIcon(Vector2 targetScreenPosition, float diamondCount = 0)
     {
         Vector2 targetPosition = Instance.ScreenToUIPosition(targetScreenPosition);
-        Vector2 startPosition = Vector2.zero;
 
         flyDiamondEndPosition = targetPosition;
         flyDiamondCount = diamondCount;
@@ -315,7 +311,7 @@ public class FlyIconManager : MonoBehaviour
     {
         if (flyDiamondCount > 0)
         {
-            ShowFlyText((Vector2)flyDiamondEndPosition, ("+" + flyDiamondCount ?? ""), new Color(1, 1, 1, 1));
+            ShowFlyText(flyDiamondEndPosition, "+" + flyDiamondCount, new Color(1, 1, 1, 1));
         }
     }
 }

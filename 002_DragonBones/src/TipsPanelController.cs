@@ -4,7 +4,7 @@ using TMPro;
 using DG.Tweening;
 
 /// <summary>
-/// Pooled notice that holds for lastTime seconds from enable, then drifts up and fades, then goes
+/// Pooled notice that holds for holdTime seconds from enable, then drifts up and fades, then goes
 /// back to the pool.
 /// </summary>
 public class TipsPanelController : MonoBehaviour
@@ -13,7 +13,7 @@ public class TipsPanelController : MonoBehaviour
     public TMP_Text textTips;
     Transform content;
     float startTime;
-    float lastTime = 1.5f;
+    float holdTime = 1.5f;
     int state;
     CanvasGroup canvasGroup;
 
@@ -44,7 +44,7 @@ public class TipsPanelController : MonoBehaviour
 	void Update () {
         if (state == 0)
         {
-            if(Time.time-startTime> lastTime)
+            if(Time.time-startTime> holdTime)
             {
                 content.localScale = new Vector3(1, 1, 1);
                 state = 1;
