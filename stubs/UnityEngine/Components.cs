@@ -207,7 +207,6 @@ namespace UnityEngine
 
         public bool Play(string animation)
         {
-            AnimationState s = this[animation];
             playingClip = animation;
             return true;
         }

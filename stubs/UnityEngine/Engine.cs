@@ -95,7 +95,7 @@ namespace UnityEngine
                 Action frame = OnFrame;
                 if (frame != null)
                 {
-                    foreach (Action a in frame.GetInvocationList()) Safe((Action)a);
+                    foreach (Action a in frame.GetInvocationList()) Safe(a);
                 }
                 RunDestroys();
                 RunSceneLoad();
@@ -157,7 +157,7 @@ namespace UnityEngine
             Action reset = OnReset;
             if (reset != null)
             {
-                foreach (Action a in reset.GetInvocationList()) Safe((Action)a);
+                foreach (Action a in reset.GetInvocationList()) Safe(a);
             }
         }
 
@@ -210,8 +210,7 @@ namespace UnityEngine
         {
             if (!Object.IsAlive(go)) throw new InvalidOperationException("Engine.Click: the object is null or destroyed");
             if (!go.activeInHierarchy) throw new InvalidOperationException("Engine.Click: '" + PathOf(go) + "' is not active");
-            Vector3 world = go.transform.position;
-            Vector2 pos = world;
+            Vector2 pos = go.transform.position;
             PointerEventData ev = NewPointer(go);
             Input.mousePosition = pos;
             GameObject down = HandlerTarget<IPointerDownHandler>(go, false);

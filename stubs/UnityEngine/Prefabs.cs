@@ -17,8 +17,7 @@ namespace UnityEngine
         public JsonElement spec;
     }
 
-    // Reads the prefab JSON files under AssetsRoot (format in the team contract) and the text assets,
-    // and hands out blank placeholders for art.
+    // Reads the prefab JSON files under AssetsRoot and the text assets, and hands out blank placeholders for art.
     internal static class PrefabLoader
     {
         static readonly Dictionary<string, GameObject> templates = new Dictionary<string, GameObject>();
@@ -227,8 +226,7 @@ namespace UnityEngine
                     JsonElement fields;
                     if (entry.TryGetProperty("fields", out fields) && fields.ValueKind == JsonValueKind.Object)
                     {
-                        Component c = target;
-                        st.deferred.Add(() => SetMembers(c, fields, ctxRoot, path));
+                        st.deferred.Add(() => SetMembers(target, fields, ctxRoot, path));
                     }
                     JsonElement onClick;
                     if (entry.TryGetProperty("onClick", out onClick) && onClick.ValueKind == JsonValueKind.Array)

@@ -35,7 +35,7 @@ public static class GameRun
     /// </summary>
     public static void Clear(bool keepPrefs = false)
     {
-        GameServer.Server s = Server;
+        _ = Server;
         Engine.Reset();
         if (!keepPrefs)
             PlayerPrefs.DeleteAll();

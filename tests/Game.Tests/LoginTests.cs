@@ -62,8 +62,7 @@ public class LoginTests
             string url = "http://127.0.0.1:" + ((System.Net.IPEndPoint)silent.LocalEndpoint).Port + "/user/ping/";
             HttpDriver.Instance.JsonDataRequest(HttpRequestType.Post, url, s => { }, (c, e, u, d) => { }, new JsonData(), false);
             Engine.Settle();
-            GameObject alert = Engine.Find("AlertPanel");
-            Assert.NotNull(alert);
+            Assert.NotNull(Engine.Find("AlertPanel"));
             Assert.Contains("网络连接超时", Engine.Tree("AlertPanel"));
 
             Engine.Click("AlertPanel/Content/ButtonOK");
